@@ -1,8 +1,6 @@
 using DTDR_Next.utl;
 using DTDR_Next.view.page;
 using DTDR_Next.vm;
-using DTDR_Next.vm.prot.dtdr.zs700_da;
-using DTDR_Next.vm.prot.dtdr.zs700_da.command;
 using JKPILOG;
 using System;
 using System.IO;
@@ -87,7 +85,7 @@ namespace DTDR_Next
                     // process never owned nor deletes the temp folder of the running copy.
                     mutex.Close();
                     mutex = null;
-                    MessageWindow mw = new MessageWindow("エラー", "多重起動できません。", MessageWindow.MESSAGE_MODE.ERR);
+                    MessageWindow mw = new MessageWindow("エラー", "多重起動できません。", (int)MESSAGE_BOX_TYPE.OK);
                     mw.ShowDialog();
                     _JkpiLog.OutputLog(JKPILOG.LogLevel.Warning, "多重起動");
                     return;

@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using DTDR_Next.view.page;
 using DTDR_Next.vm;
 
 namespace DTDR_Next.Control
@@ -38,5 +39,34 @@ namespace DTDR_Next.Control
             this.Expan_Save.IsExpanded = false;
         }
 
+        private async void NewProjectBtn_Click(object sender, RoutedEventArgs e)
+        {
+            await MainViewModel.Instance.CreateProjectFolder();
+        }
+
+        private async void ImportProjectBtn_Click(object sender, RoutedEventArgs e)
+        {
+            await MainViewModel.Instance.ImportProjectFolder();
+        }
+
+        private async void ImportZs600Btn_Click(object sender, RoutedEventArgs e)
+        {
+            await MainViewModel.Instance.OpenZs600Project();
+        }
+
+        private void SaveAsBtn_Click(object sender, RoutedEventArgs e)
+        {
+            MainViewModel.Instance.SaveAsProject();
+        }
+
+        private void PrintBtn_Click(object sender, RoutedEventArgs e)
+        {
+            new PrintSetting() { Owner = MainViewModel.Instance.MainOwner }.ShowDialog();
+        }
+
+        private void VersionBtn_Click(object sender, RoutedEventArgs e)
+        {
+            new versionWindow() { Owner = MainViewModel.Instance.MainOwner }.ShowDialog();
+        }
     }
 }

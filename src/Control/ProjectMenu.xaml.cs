@@ -74,7 +74,7 @@ namespace DTDR_Next.Control
                         _ = msg1.ShowDialog();
                         return;
                     }
-                    MessageWindow msg = new("確認", $"{project.Title} プロジェクトを削除しますか？", MessageWindow.MessageKind.YesNo) { Owner = _MainVM.MainOwner };
+                    MessageWindow msg = new("確認", $"{project.Title} プロジェクトを削除しますか？", (int)MESSAGE_BOX_TYPE.YES_NO) { Owner = _MainVM.MainOwner };
                     msg.ShowDialog();
                     // The project is deleted only when the user confirms, and the log line is
                     // written after the delete has finished.

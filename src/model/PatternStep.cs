@@ -1,8 +1,6 @@
 using System.Text.Json;
 using System.Text.Unicode;
-using DTDR_Next.utility;
 using DTDR_Next.vm;
-using MahApps.Metro.Controls.Dialogs;
 using NAudio.Dsp;
 using System.ComponentModel;
 

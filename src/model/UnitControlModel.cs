@@ -2,8 +2,6 @@ using DTDR_Next.view;
 using DTDR_Next.view.page;
 using DTDR_Next.utl;
 using DTDR_Next.vm;
-using MahApps.Metro.Controls.Dialogs;
-using MaterialDesignThemes.Wpf;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -11,7 +9,6 @@ using System.Windows.Threading;
 using System.Xml.Serialization;
 using System.Security.Cryptography.X509Certificates;
 using DTDR_Next.model;
-using JKP;
 using System.ComponentModel;
 
 namespace DTDR_Next.model
@@ -22,6 +19,19 @@ namespace DTDR_Next.model
     /// </summary>
     class UnitControlModel : INotifyPropertyChanged
     {
+        /// <summary>
+        /// 転送・更新の Status。Status はほかに UNIT_ACT_STATUS の値(0～8)をとるので、
+        /// ソフトウェア更新はその UPDATE(5、UnitControl のファームウェア更新中)と同じ値、
+        /// ほかはその後ろの値にする。
+        /// </summary>
+        public enum STATUS
+        {
+            SW_UPDATE = 5,  // ソフトウェア更新中
+            DOWNLOAD = 9,   // 設定転送中
+            REBOOT,         // 転送後の再起動
+            FAIL,           // 転送失敗
+            UPDATE          // 更新中
+        }
 
         private int _ColorText;
         private int _ColorStatus;

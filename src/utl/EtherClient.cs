@@ -1666,11 +1666,11 @@ namespace DTDR_Next.utl
 
                         if ((jsonRes.response.system == "Normal") || (jsonRes.response.system == null))
                         {
-                            this.SystemMode = (int)CorsorMode.Normal;
+                            this.SystemMode = (int)SYS_MODE.NORMAL;
                         }
                         else
                         {
-                            this.SystemMode = (int)CorsorMode.Ext;
+                            this.SystemMode = (int)SYS_MODE.EXTENSION;
                         }
 
                         result = 0;
@@ -3409,7 +3409,7 @@ namespace DTDR_Next.utl
                     {
                         await UnitContViewModel.Instance.TransferEnd(UnitContViewModel.Instance.EditUnit);
                         Mouse.OverrideCursor = null;
-                        MessageWindow messageWindow = new MessageWindow("確認", "保存が完了しました。", (int)MESSAGEWINDOW_TYPE.SARA)
+                        MessageWindow messageWindow = new MessageWindow("確認", "保存が完了しました。", (int)MESSAGE_BOX_TYPE.OK)
                         {
                             Owner = MainViewModel.Instance.MainOwner
                         };

@@ -1,16 +1,11 @@
-using DTDR_Next.enm;
-using DTDR_Next.common;
 using System;
 using DTDR_Next.model;
 using DTDR_Next.view;
 using System.ComponentModel;
-using MahApps.Metro.Controls;
-using MaterialDesignThemes.Wpf;
 using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel.Design;
 using System.Windows.Markup;
-using DTDR_Next.enmErrorCode;
 
 using System.Transactions;
 

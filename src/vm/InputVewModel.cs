@@ -1,19 +1,14 @@
-using DTDR_Next.enm;
-using DTDR_Next.common;
 using System;
 using System.Collections.Generic;
 using DTDR_Next.model;
 using DTDR_Next.view;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using MahApps.Metro.Controls;
-using MaterialDesignThemes.Wpf;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.ComponentModel.Design;
 using System.Windows.Markup;
-using DTDR_Next.enmErrorCode;
 using System.Runtime.CompilerServices;
 
 using System.Transactions;

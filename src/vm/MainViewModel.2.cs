@@ -879,12 +879,13 @@ namespace DTDR_Next.vm
 
 
         /// <summary>
-        /// All settings are reset before each Load call, so the loads start from defaults rather
-        /// than from the previous project.
+        /// All settings are reset and the project's json files read before each Load call, so the
+        /// loads start from the project (or defaults) rather than from the previous project.
         /// </summary>
         public int InitNewProject()
         {
             InitAllSystemSetting();
+            ReadProjectFiles(ProjectFolder + Title);
             LoadSystemSetting();
             LoadPlaylist();
             LoadDailyPattern();

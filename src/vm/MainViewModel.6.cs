@@ -1,13 +1,6 @@
-using DTDR_Next.ctrl;
-using DTDR_Next.mdl;
 using DTDR_Next.model;
-using DTDR_Next.pst;
-using DTDR_Next.set;
 using DTDR_Next.utl;
 using JKPILOG;
-using JKPILOG.PILog;
-using MahApps.Metro.Controls;
-using MahApps.Metro.Controls.Dialogs;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -21,8 +14,6 @@ using System.Text.Json;
 using System.Text.Unicode;
 using System.Windows;
 using System.Windows.Controls;
-using static DTDR_Next.vm.OptionViewModel.GlassPanelMappingModel;
-using static DTDR_Next.vm.OptionViewModel.KakuninModel;
 
 namespace DTDR_Next.vm
 {

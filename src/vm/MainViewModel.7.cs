@@ -3,7 +3,6 @@ using DTDR_Next.utl;
 using DTDR_Next.view.page;
 using DTDR_Next.vm;
 using JKPILOG;
-using MaterialDesignThemes.Wpf;
 using NAudio.CoreAudioApi;
 using NAudio.Wave;
 using System;
@@ -29,15 +28,15 @@ namespace DTDR_Next.vm {
     /// </summary>
     partial class MainViewModel : INotifyPropertyChanged {
         //ファイル保存用ファイル名
-        private static readonly string WeekFileName = "schedule_week.json";                     //カレンダースケジュール
-        private static readonly string YearFileName = "schedule_year.json";                   //年間スケージュール
-        private static readonly string HolidayFileName = "holiday.json";                            //休日データ
-        private static readonly string SystemFileName = "system.json";                                 //システム設定
-        private static readonly string FuncKeyFileName = "function.json";                                 //ファンクションキー
-        private static readonly string PlaylistCmFileName = "playlist_cma.json";                  //プレイリスト チャイム・アナウンス用
-        private static readonly string PlaylistBgmFileName = "playlist_bgm.json";                  //プレイリスト バックグラウンドミュージック用
-        private static readonly string AudioFileNameInternal = "audio_user_internal.json";    //登録音データ Internal
-        private static readonly string AudioFileNameSd = "audio_user_sd.json";                   //登録音データ SD
+        internal static readonly string WeekFileName = "schedule_week.json";                     //カレンダースケジュール
+        internal static readonly string YearFileName = "schedule_year.json";                   //年間スケージュール
+        internal static readonly string HolidayFileName = "holiday.json";                            //休日データ
+        internal static readonly string SystemFileName = "system.json";                                 //システム設定
+        internal static readonly string FuncKeyFileName = "function.json";                                 //ファンクションキー
+        internal static readonly string PlaylistCmFileName = "playlist_cma.json";                  //プレイリスト チャイム・アナウンス用
+        internal static readonly string PlaylistBgmFileName = "playlist_bgm.json";                  //プレイリスト バックグラウンドミュージック用
+        internal static readonly string AudioFileNameInternal = "audio_user_internal.json";    //登録音データ Internal
+        internal static readonly string AudioFileNameSd = "audio_user_sd.json";                   //登録音データ SD
 
         /// <summary>
         /// 画面分類enum
@@ -355,7 +354,7 @@ namespace DTDR_Next.vm {
         public int SaveDailyPattern(string? path = null) {
             try {
                 //NameTextBoxのフォーカスは表に抜けてないので、ここで日パターン名を取得しておく
-                if (_ShownPageType == PAGE_TYPE.DAILY_PATTERN) {
+                if (_ShownPageType == PAGE_TYPE.DAILY_PATTERN.ToString("g")) {
                     PatternView.CheckStepNameSave();
                 }
 

@@ -7,7 +7,7 @@ namespace DTDR_Next.vm
     {
         private Action? _action;
 
-        public OptionCommand(Action action)
+        public OptionCommand(Action? action = null)
         {
             _action = action;
         }
@@ -37,5 +37,12 @@ namespace DTDR_Next.vm
             // InvalidCastException before the handler runs.
             ExecuteHandler?.Invoke((string)parameter);
         }
+    }
+
+    /// <summary>
+    /// 呼び出し側が使う名前: new DelegateCommand { ExecuteHandler = ... } で OptionCommand と同じ働きをする
+    /// </summary>
+    public class DelegateCommand : OptionCommand
+    {
     }
 }

@@ -1,4 +1,3 @@
-using DTDR_Next.common;
 using DTDR_Next.model;
 using DTDR_Next.view.page;
 using System;

@@ -1,9 +1,5 @@
 using System;
 using System.Windows;
-using DTDR_Next.common;
-using DTDR_export_lib;
-using DTDRFormatConverterLib;
-using ms = DTDR_Custom_Control.MsgInfo;
 
 namespace DTDR_Next.vm
 {

@@ -1,5 +1,3 @@
-using DTDR_Next.common;
-using DTDRFormatConverterLib;
 using System;
 using System.Collections.Generic;
 

@@ -124,9 +124,9 @@ namespace DTDR_Next.vm
 
             WritePrjCommand = new DelegateCommand
             {
-                ExecuteHandler = (string parameter) =>
+                ExecuteHandler = async (string parameter) =>
                 {
-                    WritePrjProcess();
+                    await WritePrjProcess();
                     EncryptState.Init();
                 }
             };

@@ -3,7 +3,6 @@ using System.Security.Cryptography;
 using System.Text.Json;
 using static System.Runtime.CompilerServices.RuntimeHelpers;
 
-using static DTDR_Next.common.Log;
 
 namespace DTDR_Next.vm
 {

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using DTDR_Next.vm;
-using DTDR_Next.view.window;
 using DTDR_Next.utl;
 
 namespace DTDR_Next.view.page

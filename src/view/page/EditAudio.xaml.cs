@@ -1,5 +1,4 @@
 using DTDR_Next.vm;
-using DTDR_Next.view.window;
 using System;
 using System.CodeDom;
 using System.Windows;

@@ -5,13 +5,9 @@ using System.Windows.Media.Animation;
 using System.Runtime.Versioning;
 using System.IO;
 using System.Reflection;
-using MaterialDesignThemes.Wpf;
 using DTDR_Next.vm;
-using DTDR_Next.mdl;
 using DTDR_Next.utl;
 using System.Printing;
-using MahApps.Metro.Controls;
-using MahApps.Metro.Controls.Dialogs;
 
 
 namespace DTDR_Next.view.page
@@ -54,7 +50,7 @@ namespace DTDR_Next.view.page
         private void Mask()
         {
             MenuMask.Visibility = Visibility.Visible;
-            MainViewModel.Instance.IsOpenProject = true;
+            MainViewModel.Instance.IsOpenProject = false;
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ public partial class ImportProject : Window
     {
         if(TBName.Text == "")
         {
-            MessageWindow mw = new MessageWindow("エラー", "プロジェクト名を入力してください。", (int)MessageWindow.MessageType.OK);
+            MessageWindow mw = new MessageWindow("エラー", "プロジェクト名を入力してください。", (int)MESSAGE_BOX_TYPE.OK);
             mw.Owner = vm.MainViewModel.Instance.MainOwner; mw.ShowDialog();
             return;
         }
@@ -53,7 +53,7 @@ public partial class ImportProject : Window
                     }
                     else
                     {
-                        MessageWindow mw = new MessageWindow("エラー", "「PA-DA700」フォルダではありません。", (int)MessageWindow.MessageType.OK);
+                        MessageWindow mw = new MessageWindow("エラー", "「PA-DA700」フォルダではありません。", (int)MESSAGE_BOX_TYPE.OK);
                         mw.Owner = vm.MainViewModel.Instance.MainOwner; mw.ShowDialog();
                     }
                 }

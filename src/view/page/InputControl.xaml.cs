@@ -8,7 +8,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using DTDR_Next.command;
 using DTDR_Next.model;
 using DTDR_Next.utl;
 using DTDR_Next.vm;

@@ -31,7 +31,7 @@ namespace DTDR_Next.view.page
         /// msgType 0 shows only OK. 1 relabels OK as "はい" and keeps the XAML "いいえ" button. Any
         /// other value shows save, don't save and cancel.
         /// </summary>
-        public MessageWindow(string title, string msg, int msgType)
+        public MessageWindow(string title, string msg, int msgType = (int)MESSAGE_BOX_TYPE.OK)
         {
             InitializeComponent();
             DataContext = this;

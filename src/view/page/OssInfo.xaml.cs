@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
-using DTDR_Next.classes;
 
 namespace DTDR_Next.view.page
 {

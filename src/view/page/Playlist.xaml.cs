@@ -642,7 +642,7 @@ namespace DTDR_Next.view.page
                 {
                     // The name is put back to the stored one and nothing is saved.
                     EditName = getPlistName();
-                    MessageWindow wnd = new MessageWindow("エラー", "プレイリスト名に使用できない文字が含まれています。", MessageWindow.DialogType.OK);
+                    MessageWindow wnd = new MessageWindow("エラー", "プレイリスト名に使用できない文字が含まれています。", (int)MESSAGE_BOX_TYPE.OK);
                     wnd.Owner = _MainVM.MainOwner;                                      //オーナー設定
                     wnd.ShowDialog();
                     return false;
@@ -845,7 +845,7 @@ namespace DTDR_Next.view.page
                 if (!CharacterCode.CheckMojiCode(_EditName))
                 {
                     EditName = getPlistName();
-                    MessageWindow wnd = new MessageWindow("エラー", "プレイリスト名に使用できない文字が含まれています。", MessageWindow.DialogType.OK);
+                    MessageWindow wnd = new MessageWindow("エラー", "プレイリスト名に使用できない文字が含まれています。", (int)MESSAGE_BOX_TYPE.OK);
                     wnd.Owner = _MainVM.MainOwner;                                      //オーナー設定
                     wnd.ShowDialog();
                     return false;
@@ -1572,7 +1572,7 @@ namespace DTDR_Next.view.page
                 if (!CharacterCode.CheckMojiCode(_EditName))
                 {
                     EditName = getPlistName();
-                    MessageWindow wnd = new MessageWindow("エラー", "プレイリスト名に使用できない文字が含まれています。", MessageWindow.DialogType.OK);
+                    MessageWindow wnd = new MessageWindow("エラー", "プレイリスト名に使用できない文字が含まれています。", (int)MESSAGE_BOX_TYPE.OK);
                     wnd.Owner = _MainVM.MainOwner;                                      //オーナー設定
                     wnd.ShowDialog();
                 }

@@ -1,6 +1,5 @@
 using DTDR_Next.utl;
 using DTDR_Next.vm;
-using MaterialDesignThemes.Wpf;
 using System;
 using System.Threading.Tasks;
 using System.Windows;
@@ -105,8 +104,8 @@ namespace DTDR_Next.view.page
             Mouse.OverrideCursor = Cursors.Wait;
             await UseMask();
             // WritePrjProcess runs on the UI thread, and the wait cursor and disabled page stay
-            // until it returns.
-            _TransferVM.WritePrjProcess();
+            // until it completes; only then is encryption switched off again.
+            await _TransferVM.WritePrjProcess();
             EncryptState.Init();
             ClearMask();
             Mouse.OverrideCursor = null;

@@ -6,15 +6,12 @@ using JKPILOG; // ロギングapi
 using System.Text.RegularExpressions;
 using DTDR_Next.utl;
 
-using MaterialDesignColors;
 using System.Text.Json;
 using DTDR_Next.vm;
 using System.ComponentModel;
-using MahApps.Metro.Controls;
 using System.Text.Json.Nodes;
 
 using Microsoft.VisualBasic;
-using MahApps.Metro.Controls.Dialogs;
 using NAudio;
 
 

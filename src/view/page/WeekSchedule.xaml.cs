@@ -41,6 +41,22 @@ namespace DTDR_Next.view.page {
             SaveBtn.DataContext = _MainVM;
             HelpBtn.DataContext = _MainVM;
 
+            // 放送局1,2 のグラフを WeekViewModel の [出力][曜日 (0:日 … 6:土)] にバインドする
+            DependencyProperty[] bgm = { BroadcastGraphMini.BGMGraphPropertySun, BroadcastGraphMini.BGMGraphPropertyMon, BroadcastGraphMini.BGMGraphPropertyTue,
+                BroadcastGraphMini.BGMGraphPropertyWed, BroadcastGraphMini.BGMGraphPropertyThu, BroadcastGraphMini.BGMGraphPropertyFri, BroadcastGraphMini.BGMGraphPropertySat };
+            DependencyProperty[] chime = { BroadcastGraphMini.ChimeGraphPropertySun, BroadcastGraphMini.ChimeGraphPropertyMon, BroadcastGraphMini.ChimeGraphPropertyTue,
+                BroadcastGraphMini.ChimeGraphPropertyWed, BroadcastGraphMini.ChimeGraphPropertyThu, BroadcastGraphMini.ChimeGraphPropertyFri, BroadcastGraphMini.ChimeGraphPropertySat };
+            DependencyProperty[] announce = { BroadcastGraphMini.AnnounceGraphPropertySun, BroadcastGraphMini.AnnounceGraphPropertyMon, BroadcastGraphMini.AnnounceGraphPropertyTue,
+                BroadcastGraphMini.AnnounceGraphPropertyWed, BroadcastGraphMini.AnnounceGraphPropertyThu, BroadcastGraphMini.AnnounceGraphPropertyFri, BroadcastGraphMini.AnnounceGraphPropertySat };
+            BroadcastGraphMini[] graphs = { broadcastGraphMini1, broadcastGraphMini2 };
+            for (int output = 0; output < 2; output++) {
+                graphs[output].SetBinding(BroadcastGraphMini.ExpansionRateProperty, nameof(WeekViewModel.GraphExpansionRate));
+                for (int day = 0; day < 7; day++) {
+                    graphs[output].SetBinding(bgm[day], $"BGMGraph[{output}][{day}]");
+                    graphs[output].SetBinding(chime[day], $"ChimeGraph[{output}][{day}]");
+                    graphs[output].SetBinding(announce[day], $"AnnounceGraph[{output}][{day}]");
+                }
+            }
         }
 
         private void GraphZoomInBtn_Click(object sender, RoutedEventArgs e) {

@@ -1,0 +1,11 @@
+namespace DTDR_Next
+{
+    /// <summary>
+    /// 制御入力の入力タイプ(FunctionData.InputType)。1～3 はチャイム、アナウンス、BGM、5 はパターン再生。
+    /// </summary>
+    internal enum FunctionInputType
+    {
+        BGM = 3,
+        Pattern = 5
+    }
+}
