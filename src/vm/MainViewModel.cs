@@ -1083,13 +1083,6 @@ namespace DTDR_Next.vm
                     SaveYearSchedule();
                     SaveHolidayData();
                     break;
-                case nameof(PAGE_TYPE.DAILY_PATTERN):
-                    SaveDailyPattern();
-                    break;
-                case nameof(PAGE_TYPE.PLAYLIST):
-                    SavePlaylistChime();
-                    SavePlaylistBgm();
-                    break;
                 default:
                     if (ChangeSysFlg)
                     {

@@ -90,7 +90,6 @@ namespace UnitServer
         private readonly Dictionary<string, string> passwords = new Dictionary<string, string>();   // user -> MD5
         private readonly HashSet<string> sessions = new HashSet<string>();
         private readonly List<Peer> peers = new List<Peer>();
-        private readonly Dictionary<string, JsonNode> fileInfo = new Dictionary<string, JsonNode>();  // upload/notification
         private readonly Dictionary<string, byte[]> ready = new Dictionary<string, byte[]>();      // file/download/ready
         private readonly List<(DateTime time, string kind, string text)> events = new List<(DateTime, string, string)>();
         private readonly string store;
@@ -465,7 +464,6 @@ namespace UnitServer
                     ready.Remove(Str(req, "filename") ?? "");
                     break;
                 case "POST file/upload/notification":
-                    fileInfo[Path.GetFileName(Str(req, "filename") ?? "")] = req.DeepClone();
                     break;
                 case "POST file/upload/completion":
                     if (File.Exists(FilePath(Str(req, "filename"))))
@@ -479,7 +477,6 @@ namespace UnitServer
                     break;
                 case "POST file/delete":
                     File.Delete(FilePath(Str(req, "filename")));
-                    fileInfo.Remove(Path.GetFileName(Str(req, "filename") ?? ""));
                     Log("OK", "file deleted " + Path.GetFileName(Str(req, "filename")));
                     break;
 
@@ -603,25 +600,12 @@ namespace UnitServer
             return list;
         }
 
+        // The unit's audio list is the registry (audio_user_internal.json / audio_user_sd.json) that
+        // the program uploaded with the project; an empty registry when none was uploaded.
         private byte[] AudioList(string type)
         {
-            var list = new JsonArray();
-            foreach (var item in fileInfo)
-            {
-                bool match = type == "preset" ? Str(item.Value, "src") == "preset" : Str(item.Value, "media") == type;
-                if (match && File.Exists(FilePath(item.Key)))
-                {
-                    list.Add(new JsonObject
-                    {
-                        ["filename"] = item.Key,
-                        ["type"] = Str(item.Value, "type"),
-                        ["src"] = Str(item.Value, "src"),
-                        ["media"] = Str(item.Value, "media"),
-                        ["size"] = new FileInfo(FilePath(item.Key)).Length.ToString(),
-                    });
-                }
-            }
-            return Encoding.UTF8.GetBytes(new JsonObject { ["type"] = type, ["audio"] = list }.ToJsonString());
+            string registry = FilePath("audio_user_" + type + ".json");
+            return File.Exists(registry) ? File.ReadAllBytes(registry) : Encoding.UTF8.GetBytes("{\"chime\":[],\"announce\":[],\"bgm\":[]}");
         }
 
         private static byte[] Csv(IEnumerable<(DateTime time, string kind, string text)> list)

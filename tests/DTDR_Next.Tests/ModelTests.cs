@@ -154,6 +154,7 @@ namespace DTDR_Next.Tests
             chime.PlayNo = 0;
             Assert.Equal(3, pattern.CheckOutput("0"));
             chime.OutputAudio1ch = false;
+            chime.OutputAudio2ch = false;
             Assert.Equal(1, pattern.CheckOutput("0"));
         }
     }
