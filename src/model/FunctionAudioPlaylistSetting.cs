@@ -1,13 +1,9 @@
 namespace DTDR_Next.model
 {
     /// <summary>
-    /// ファンクションキー・制御入力が鳴らすプレイリスト。type は chime_announce/bgm、
-    /// shuffle は "true"/"false"。
+    /// ファンクションキー・制御入力が鳴らすプレイリスト。日パターンのステップと同じ形(StepAudioPlaylistSetting)。
     /// </summary>
-    public class FunctionAudioPlaylistSetting
+    public class FunctionAudioPlaylistSetting : StepAudioPlaylistSetting
     {
-        public string type { get; set; }
-        public string id { get; set; }
-        public string shuffle { get; set; }
     }
 }

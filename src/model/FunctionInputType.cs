@@ -5,7 +5,7 @@ namespace DTDR_Next
     /// </summary>
     internal enum FunctionInputType
     {
-        BGM = 3,
-        Pattern = 5
+        BGM = (int)model.INPUT_SELECT.INPUT_BGM,
+        Pattern = (int)model.INPUT_SELECT.INPUT_PATTERN
     }
 }

@@ -6,11 +6,11 @@ namespace DTDR_Next
     /// </summary>
     internal static class FunctionModel
     {
-        public const int chimeMode = 0;
-        public const int announceMode = 1;
-        public const int ctrlOutput = 3;
-        public const int patternPlay = 4;
-        public const int stopMode = 5;
-        public const int none = 6;
+        public const int chimeMode = (int)model.FUNC_TYPE.FUNC_CHIME;
+        public const int announceMode = (int)model.FUNC_TYPE.FUNC_ANNOUNCE;
+        public const int ctrlOutput = (int)model.FUNC_TYPE.FUNC_CTRL;
+        public const int patternPlay = (int)model.FUNC_TYPE.FUNC_PATTERN;
+        public const int stopMode = (int)model.FUNC_TYPE.FUNC_STOP;
+        public const int none = (int)model.FUNC_TYPE.FUNC_NONE;
     }
 }

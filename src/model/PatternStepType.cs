@@ -6,9 +6,9 @@ namespace DTDR_Next
     /// </summary>
     internal enum PatternStepType
     {
-        MAT_CH01 = 0,   // チャイム
-        MAT_CH02 = 1,   // アナウンス
-        MAT_CH03 = 2,   // BGM
-        CTRLOUT = 3     // 制御出力
+        MAT_CH01 = (int)model.STEP_TYPE.STEP_CHIME,  // チャイム
+        MAT_CH02 = (int)model.STEP_TYPE.STEP_ANC,    // アナウンス
+        MAT_CH03 = (int)model.STEP_TYPE.STEP_BGM,    // BGM
+        CTRLOUT = (int)model.STEP_TYPE.STEP_CTRL     // 制御出力
     }
 }

@@ -18,10 +18,12 @@ namespace DTDR_Next.utl
         }
 
         /// <summary>
-        /// Shift_JIS で maxBytes バイトに収まるところまでで切る (全角文字を途中で割らない)
+        /// Shift_JIS で maxBytes バイトに収まるところまでで切る (全角文字を途中で割らない)。
+        /// 名前のないもの (新しいステップの Name は null) は "" にする。
         /// </summary>
         public static string CheckMojiLength(string text, int maxBytes)
         {
+            text ??= "";
             int bytes = 0;
             int i = 0;
             while (i < text.Length)

@@ -307,7 +307,7 @@ namespace DTDR_Next.vm
         /// <summary>
         /// Fills the three lists (chime, announce, bgm) from a registry file. An encrypted file
         /// (same name without ".json", as imported from an SD export) is decrypted and kept as plain
-        /// json, as ReadPatternJson does.
+        /// json by MainViewModel.ReadJsonText.
         /// </summary>
         private void ReadListFile(string file, ObservableCollection<AudioFileList>[] lists)
         {
@@ -317,19 +317,8 @@ namespace DTDR_Next.vm
             }
             try
             {
-                string json;
-                string encFile = Path.ChangeExtension(file, null);
-                if (EncryptState.IsEncrypted && File.Exists(encFile))
-                {
-                    OpenSsl.Decrypt(out json, encFile);
-                    File.WriteAllText(file, json);
-                    File.Delete(encFile);
-                }
-                else if (File.Exists(file))
-                {
-                    json = File.ReadAllText(file);
-                }
-                else
+                string? json = _MainVM.ReadJsonText(file);
+                if (json == null)
                 {
                     return;
                 }

@@ -316,9 +316,6 @@ namespace DTDR_Next.vm
                     AutoResetWaitCursor.Start();
 
                     string getName = prjNewWindow.ProjectName;
-                    // prjPath is set before the name is checked, so it also changes when the name
-                    // is rejected.
-                    prjPath = ProjectFolder + getName;
                     if (getName != "")
                     {
                         if (!File.Exists(ProjectFolder + getName + ".xml"))
@@ -339,6 +336,8 @@ namespace DTDR_Next.vm
                                 Directory.CreateDirectory(ProjectFolder + getName + "\\audio\\user\\sd\\chime");
                                 Directory.CreateDirectory(ProjectFolder + getName + "\\audio\\user\\sd\\announce");
                                 Directory.CreateDirectory(ProjectFolder + getName + "\\audio\\user\\sd\\bgm");
+                                // prjPath changes only once the name is accepted
+                                prjPath = ProjectFolder + getName;
                                 CreateTempFolder();
 
 
@@ -492,7 +491,7 @@ namespace DTDR_Next.vm
                 yearSpan = maxYear - minYear;
 
                 //Json内容入れ物初期化
-                InitHolidaySetting();
+                ProjectFileHoliday = new HolidaySetting();
 
                 //Json保存
                 if (0 < _HolidayList.Count)
@@ -636,7 +635,7 @@ namespace DTDR_Next.vm
                 }
                 yearSpan = maxYear - minYear;
 
-                InitYearSchduleSetting();
+                ProjectFileYearSchedule = new YearScheduleSetting();
 
                 if (0 < _YearScheduleList.Count)
                 {

@@ -657,7 +657,7 @@ namespace DTDR_Next.vm
         }
 
         // 暗号化中は拡張子なしのファイルを復号し、平文の.jsonとして残す (ReadPatternJson と同じ)
-        private string? ReadJsonText(string jsonName)
+        internal string? ReadJsonText(string jsonName)
         {
             string file = EncryptState.IsEncrypted ? Path.ChangeExtension(jsonName, null) : jsonName;
             if (!File.Exists(file))

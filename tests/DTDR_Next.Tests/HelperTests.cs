@@ -60,6 +60,8 @@ namespace DTDR_Next.Tests
             Assert.Equal("機能ボタン1234", CharacterCode.CheckMojiLength("機能ボタン12345", 14));
             // A 2-byte character that would pass the limit is left out whole.
             Assert.Equal("abc", CharacterCode.CheckMojiLength("abc祝日", 4));
+            // A step that was never named (PatternStep.Name null) is saved with an empty name.
+            Assert.Equal("", CharacterCode.CheckMojiLength(null!, 14));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using DTDR_Next.model;
+using DTDR_Next.vm;
 using Xunit;
 
 namespace DTDR_Next.Tests
@@ -8,14 +9,12 @@ namespace DTDR_Next.Tests
     /// </summary>
     public class ModelTests
     {
-        private static readonly Type PatternVMType = typeof(DailyPattern).Assembly.GetType("DTDR_Next.vm.PatternViewModel")!;
-
         static ModelTests()
         {
             // PatternStep reads the shared PatternViewModel while it builds its defaults.
-            if (PatternVMType.GetProperty("Instance")!.GetValue(null) == null)
+            if (PatternViewModel.Instance == null)
             {
-                Activator.CreateInstance(PatternVMType);
+                new PatternViewModel();
             }
         }
 
@@ -24,8 +23,7 @@ namespace DTDR_Next.Tests
         /// </summary>
         private static void SetOutputConfirm(Action? action)
         {
-            object vm = PatternVMType.GetProperty("Instance")!.GetValue(null)!;
-            PatternVMType.GetProperty("ViewsideActionMOutput")!.SetValue(vm, action);
+            PatternViewModel.Instance.ViewsideActionMOutput = action!;
         }
 
         /// <summary>

@@ -121,9 +121,15 @@ public class ProjectTests : IDisposable
         await _main.WritePrj(1, export);
         await _main.WritePrj(3, export);
         await _main.WritePrj(4, export);
+        // WritePrj(2) without SaveDailyPattern (it names a WPF type); an export is no save, so
+        // unsaved edits stay flagged.
+        _main.ChangeYearFlg = _main.ChangeHoliFlg = true;
+        _main.SaveYearSchedule(pub.TrimEnd('\\'));
+        _main.SaveHolidayData(pub.TrimEnd('\\'));
         EncryptState.Init();
+        Assert.True(_main.ChangeYearFlg && _main.ChangeHoliFlg);
 
-        string[] names = { "system", "function", "playlist_cma", "playlist_bgm", "audio_user_internal" };
+        string[] names = { "system", "function", "playlist_cma", "playlist_bgm", "audio_user_internal", "schedule_year", "holiday" };
         foreach (string name in names)
         {
             Assert.False(File.Exists(pub + name + ".json"));
@@ -145,6 +151,8 @@ public class ProjectTests : IDisposable
         Assert.True(_main.OpenProject("C"));
         EncryptState.Init();
 
+        Assert.Equal(3, Assert.Single(_main.YearScheduleList).Id);
+        Assert.Equal("kodomo", _main.GetHolidayName(new DateTime(2025, 5, 5)));
         Assert.Equal("chime2", _main.PlaylistPatternListChime[1].Name);
         Assert.Equal("key1", _main.FunctionKeyList[0].Name);
         Assert.Equal(7, _main.SystemData.Bright);

@@ -594,6 +594,8 @@ namespace DTDR_Next.view.page
                     tempFunc.OutputAudio2ch = true;
                 }
             }
+            // A choice closes the dialog; nothing else in it closes it.
+            DialogHost.CloseDialogCommand.Execute(null, null);
         }
         /// <summary>
         /// Same mapping for slot 2's dialog.
@@ -617,6 +619,7 @@ namespace DTDR_Next.view.page
                     tempFunc.OutputAudio2ch = true;
                 }
             }
+            DialogHost.CloseDialogCommand.Execute(null, null);
         }
         /// <summary>
         /// Same mapping for slot 3's dialog.
@@ -640,6 +643,7 @@ namespace DTDR_Next.view.page
                     tempFunc.OutputAudio2ch = true;
                 }
             }
+            DialogHost.CloseDialogCommand.Execute(null, null);
         }
         /// <summary>
         /// Same mapping for slot 4's dialog.
@@ -663,6 +667,7 @@ namespace DTDR_Next.view.page
                     tempFunc.OutputAudio2ch = true;
                 }
             }
+            DialogHost.CloseDialogCommand.Execute(null, null);
         }
         /// <summary>
         /// Same mapping for slot 5's dialog.
@@ -686,6 +691,7 @@ namespace DTDR_Next.view.page
                     tempFunc.OutputAudio2ch = true;
                 }
             }
+            DialogHost.CloseDialogCommand.Execute(null, null);
         }
         /// <summary>
         /// Same mapping for slot 6's dialog.
@@ -709,6 +715,7 @@ namespace DTDR_Next.view.page
                     tempFunc.OutputAudio2ch = true;
                 }
             }
+            DialogHost.CloseDialogCommand.Execute(null, null);
         }
         /// <summary>
         /// Same mapping for slot 7's dialog.
@@ -732,6 +739,7 @@ namespace DTDR_Next.view.page
                     tempFunc.OutputAudio2ch = true;
                 }
             }
+            DialogHost.CloseDialogCommand.Execute(null, null);
         }
         /// <summary>
         /// Same mapping for slot 8's dialog.
@@ -755,6 +763,7 @@ namespace DTDR_Next.view.page
                     tempFunc.OutputAudio2ch = true;
                 }
             }
+            DialogHost.CloseDialogCommand.Execute(null, null);
         }
 
         // ページ表示 ---------------------------------------------------------------------------
