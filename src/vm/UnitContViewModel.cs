@@ -1071,11 +1071,18 @@ namespace DTDR_Next.vm
 
         #region 機器の音リスト・プレイリスト・試聴
         /// <summary>
-        /// 機器(Number)にプレイリスト(playlist_cma.json、playlist_bgm.json)を要求する。-1 は要求の失敗。
+        /// 機器(Number)にプレイリスト(playlist_cma.json、playlist_bgm.json)を要求し、2つを受け取るまで待つ
+        /// (受信処理は EtherClient の要求種別で分かれるので、次の要求はその後)。-1 は要求の失敗。
         /// </summary>
         public async Task<int> GetPlaylist(int number)
         {
-            return await ClientOf(number).GetPlaylist(MainViewModel.Instance.prjPath);
+            EtherClient client = ClientOf(number);
+            int res = await client.GetPlaylist(MainViewModel.Instance.prjPath);
+            for (int i = 0; res == 0 && i < WAIT_COUNT && !(client.ChimePlaylistGetFlg && client.BgmPlaylistGetFlg); i++)
+            {
+                await Task.Delay(100);
+            }
+            return res;
         }
 
         /// <summary>

@@ -137,9 +137,13 @@ namespace UnitServer
             events.Add((Now, kind, text));
         }
 
+        /// <summary>
+        /// The unit keeps bare file names. The program builds its paths with backslashes, so on Linux the
+        /// name it sends still holds its folders ("prj\public\system.json"): they are cut off here too.
+        /// </summary>
         private string FilePath(string name)
         {
-            return Path.Combine(store, Path.GetFileName(name ?? ""));
+            return Path.Combine(store, Path.GetFileName((name ?? "").Replace('\\', '/')));
         }
 
         private static string Str(JsonNode node, string key)
@@ -429,14 +433,9 @@ namespace UnitServer
                     Ready(pushes, Str(req, "filename"), ConfigZip());
                     break;
                 case "POST file/request/playlist":
-                    if (File.Exists(FilePath(Str(req, "filename"))))
-                    {
-                        Ready(pushes, Str(req, "filename"), File.ReadAllBytes(FilePath(Str(req, "filename"))));
-                    }
-                    else
-                    {
-                        res["action"] = "500";
-                    }
+                    // 転送されたプレイリスト。まだなければ空のプレイリスト
+                    string list = FilePath(Str(req, "filename"));
+                    Ready(pushes, Str(req, "filename"), File.Exists(list) ? File.ReadAllBytes(list) : Encoding.UTF8.GetBytes("{\"playlist\":[],\"saveDate\":\"\"}"));
                     break;
                 case "POST file/request/audiolist":
                     if (Str(req, "type") == "sd" && sdSize == 0)
