@@ -128,7 +128,7 @@ public class AudioTests : IDisposable
         string c = MakeWave("c.wav", 1, 0, 1);
         Refuse(c);
         Assert.Equal(-1, _edit.hashCheck(c));
-        Assert.Equal(0, _edit.hashCheck(a));
+        Assert.Equal(0, _edit.hashCheck(b));
         Assert.Null(_edit.ImportAudioWithoutGui(c, 0, 1));
         Assert.Equal(0, _audio.GetFileNum(AudioFileViewModel.LIST_TYPE.SD_CHIME));
         Assert.Equal(2, _audio.GetFileNum(AudioFileViewModel.LIST_TYPE.INTERNAL_CHIME));
