@@ -352,40 +352,29 @@ namespace DTDR_Next.vm
         /// </summary>
         public void PatternChartGraphRenew(int id, int output)
         {
-            List<BroadcastGraphModel> bgm = new List<BroadcastGraphModel>();
-            List<BroadcastGraphModel> chime = new List<BroadcastGraphModel>();
-            List<BroadcastGraphModel> announce = new List<BroadcastGraphModel>();
             DailyPattern ptn = GetPattern(id);
-            if (ptn != null)
+            BGMGraph = GetGraph(ptn, output, PatternStepType.MAT_CH03);
+            ChimeGraph = GetGraph(ptn, output, PatternStepType.MAT_CH01);
+            AnnounceGraph = GetGraph(ptn, output, PatternStepType.MAT_CH02);
+        }
+
+        /// <summary>
+        /// 出力chのステップのうち指定種別のものの開始～終了時刻 (日パターンと週スケジュールのグラフ)
+        /// </summary>
+        internal static List<BroadcastGraphModel> GetGraph(DailyPattern? pattern, int output, PatternStepType type)
+        {
+            if (pattern == null)
             {
-                foreach (PatternStep step in ptn.StepList)
-                {
-                    if (step.Output != output.ToString())
-                    {
-                        continue;
-                    }
-                    BroadcastGraphModel item = new BroadcastGraphModel
-                    {
-                        StartPosition = new TimeSpan(step.StepStartTime.Hour, step.StepStartTime.Minute, step.StepStartTime.Second),
-                        EndPosition = new TimeSpan(step.StepEndTime.Hour, step.StepEndTime.Minute, step.StepEndTime.Second),
-                    };
-                    if (step.StepType == (int)PatternStepType.MAT_CH01)
-                    {
-                        chime.Add(item);
-                    }
-                    else if (step.StepType == (int)PatternStepType.MAT_CH02)
-                    {
-                        announce.Add(item);
-                    }
-                    else if (step.StepType == (int)PatternStepType.MAT_CH03)
-                    {
-                        bgm.Add(item);
-                    }
-                }
+                return new List<BroadcastGraphModel>();
             }
-            BGMGraph = bgm;
-            ChimeGraph = chime;
-            AnnounceGraph = announce;
+            return pattern.StepList
+                .Where(step => step.Output == output.ToString() && step.StepType == (int)type)
+                .Select(step => new BroadcastGraphModel()
+                {
+                    StartPosition = new TimeSpan(step.StepStartTime.Hour, step.StepStartTime.Minute, step.StepStartTime.Second),
+                    EndPosition = new TimeSpan(step.StepEndTime.Hour, step.StepEndTime.Minute, step.StepEndTime.Second),
+                })
+                .ToList();
         }
         public void ChartGraphClear()
         {

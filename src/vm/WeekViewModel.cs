@@ -138,9 +138,9 @@ namespace DTDR_Next.vm
             DailyPattern? pattern = _MainVM.GetPattern(ptnId);
             for (int output = 0; output < 2; output++)
             {
-                BGMGraph[output][day] = GetGraph(pattern, output + 1, PatternStepType.MAT_CH03);
-                ChimeGraph[output][day] = GetGraph(pattern, output + 1, PatternStepType.MAT_CH01);
-                AnnounceGraph[output][day] = GetGraph(pattern, output + 1, PatternStepType.MAT_CH02);
+                BGMGraph[output][day] = MainViewModel.GetGraph(pattern, output + 1, PatternStepType.MAT_CH03);
+                ChimeGraph[output][day] = MainViewModel.GetGraph(pattern, output + 1, PatternStepType.MAT_CH01);
+                AnnounceGraph[output][day] = MainViewModel.GetGraph(pattern, output + 1, PatternStepType.MAT_CH02);
             }
             NotifyPropertyChanged("");
         }
@@ -152,25 +152,6 @@ namespace DTDR_Next.vm
         {
             // 番号0の日パターンは無いので、どの出力も空のグラフになる
             PatternChartGraphRenew(day, 0);
-        }
-
-        /// <summary>
-        /// 出力chのステップのうち指定種別のものの開始～終了時刻
-        /// </summary>
-        private static List<BroadcastGraphModel> GetGraph(DailyPattern? pattern, int output, PatternStepType type)
-        {
-            if (pattern == null)
-            {
-                return new List<BroadcastGraphModel>();
-            }
-            return pattern.StepList
-                .Where(step => step.Output == output.ToString() && step.StepType == (int)type)
-                .Select(step => new BroadcastGraphModel()
-                {
-                    StartPosition = new TimeSpan(step.StepStartTime.Hour, step.StepStartTime.Minute, 0),
-                    EndPosition = new TimeSpan(step.StepEndTime.Hour, step.StepEndTime.Minute, 0),
-                })
-                .ToList();
         }
 
         public void GraphRateZoomIn()
