@@ -616,7 +616,7 @@ namespace DTDR_Next.vm
             {
                 string ext = Path.GetExtension(analyzePath);
                 //拡張子がjavのときは、Windowsメディアプレイヤーで読み込めるファイルに変換する。
-                if (Path.GetExtension(analyzePath) == ".jav")
+                if (Path.GetExtension(analyzePath).ToLower() == ".jav")
                 {
                     JavFileFlg = true;
 

@@ -411,6 +411,10 @@ namespace DTDR_Next.vm
         /// </summary>
         public bool OpenProject(string title)
         {
+            // 開けなければ呼ぶ前のプロジェクトに戻す
+            string prevTitle = Title;
+            string prevPath = prjPath;
+            bool wasOpen = IsOpenProject;
             try
             {
                 if (!File.Exists(ProjectFolder + title + ".xml"))
@@ -436,6 +440,17 @@ namespace DTDR_Next.vm
             {
                 JkpiLog.OutputLog(LogLevel.ERROR, ex.Message);
                 JkpiLog.OutputLog(LogLevel.TRACE, ex.StackTrace);
+                Title = prevTitle;
+                prjPath = prevPath;
+                // (取込みは呼ぶ前に Title を取込み先にしている: 読み直さず、呼び出し側が片付ける)
+                if (wasOpen && prevTitle != title)
+                {
+                    InitNewProject();
+                    UnitSettingViewModel.Instance.LoadSetting();
+                    ChangePage?.Invoke(PAGE_TYPE.HOME);
+                    SaveFlgClear();
+                    NotifyPropertyChanged(string.Empty);
+                }
                 return false;
             }
         }

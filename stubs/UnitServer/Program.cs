@@ -342,18 +342,6 @@ namespace UnitServer
                     sessions.Remove(Str(header, "sessionid"));
                     Log("OK", "logout");
                     break;
-                case "POST account/verification":
-                case "POST file/request/listmerge":
-                case "POST file/trial/request":
-                case "POST file/trial/delete":
-                    break;
-                case "POST operation/reboot/unit":
-                    playing = false;
-                    Log("OK", "reboot");
-                    break;
-                case "POST file/request/init":
-                    ready.Clear();
-                    break;
                 case "POST system/start":
                 case "POST system/stop":
                     operating = uri == "system/start";
@@ -389,10 +377,6 @@ namespace UnitServer
                         code = "400";
                         res["action"] = "400";
                     }
-                    break;
-                case "POST operation/remote/start":
-                case "POST operation/remote/stop":
-                    Log("OK", uri == "operation/remote/start" ? "remote start" : "remote stop");
                     break;
                 case "POST operation/play/start":
                 case "POST operation/play/stop":
@@ -473,10 +457,6 @@ namespace UnitServer
                     {
                         res["action"] = "404";
                     }
-                    break;
-                case "POST file/delete":
-                    File.Delete(FilePath(Str(req, "filename")));
-                    Log("OK", "file deleted " + Path.GetFileName(Str(req, "filename")));
                     break;
 
                 case "GET status/unit":

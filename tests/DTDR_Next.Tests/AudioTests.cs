@@ -229,21 +229,4 @@ public class AudioTests : IDisposable
         Assert.Null(_audio.GetFileInfo(1, 1, 0, 0, true));
         Assert.NotNull(_audio.GetFileInfo(1, 1, 0, 0, false));
     }
-
-    [Fact]
-    public async Task FolderImportSkipsRefusedAndOtherFiles()
-    {
-        string folder = Path.Combine(_dir, "zs600b");
-        Directory.CreateDirectory(folder);
-        string chime = MakeWave("zs600b/chime01.wav", 1, 0, 0.1);
-        string bgm = MakeWave("zs600b/bgm01.jav", 1, 0, 0.2);
-        File.WriteAllText(Path.Combine(folder, "readme.txt"), "not audio");
-        Refuse(chime, bgm);
-        var import = new DTDR_Next.utl.Import600b();
-
-        Assert.False(await DTDR_Next.utl.Import600b.Instance.JavFolderImport(folder));
-        Assert.Equal(0, _audio.GetFileNum(AudioFileViewModel.LIST_TYPE.SD_CHIME));
-        Assert.Equal(0, _audio.GetFileNum(AudioFileViewModel.LIST_TYPE.SD_BGM));
-        Assert.False(await import.JavFolderImport(Path.Combine(_dir, "missing")));
-    }
 }

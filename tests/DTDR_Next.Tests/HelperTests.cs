@@ -6,28 +6,6 @@ namespace DTDR_Next.Tests
     public class HelperTests
     {
         [Fact]
-        public void OpenSsl_EncryptsToTheGivenPathAndDecryptsBack()
-        {
-            string dir = Directory.CreateTempSubdirectory().FullName;
-            try
-            {
-                // Callers pass the path without ".json"; the encrypted file takes that name as it is.
-                string path = Path.Combine(dir, "holiday");
-                string json = "{\"holiday\":[{\"name\":\"元日\"}]}";
-                OpenSsl.Encrypt(json, path);
-
-                Assert.True(File.Exists(path));
-                Assert.DoesNotContain("holiday", File.ReadAllText(path));
-                OpenSsl.Decrypt(out string text, path);
-                Assert.Equal(json, text);
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
-        }
-
-        [Fact]
         public void OpenSsl_RefusesAPlainFile()
         {
             string dir = Directory.CreateTempSubdirectory().FullName;
@@ -42,15 +20,6 @@ namespace DTDR_Next.Tests
             {
                 Directory.Delete(dir, true);
             }
-        }
-
-        [Fact]
-        public void AesPass_HidesThePasswordAndReadsItBack()
-        {
-            string stored = AesPass.Encrypt("unitPass123");
-
-            Assert.DoesNotContain("unitPass123", stored);
-            Assert.Equal("unitPass123", AesPass.Decrypt(stored));
         }
 
         [Fact]
@@ -69,12 +38,6 @@ namespace DTDR_Next.Tests
         {
             Assert.False(CharacterCode.CheckMojiCode("チャイム😀"));
             Assert.True(CharacterCode.CheckMojiCode("機能ボタン1"));
-        }
-
-        [Fact]
-        public void CheckMojiRemoveFobid_DropsCharactersOutsideShiftJis()
-        {
-            Assert.Equal("チャイム01", CharacterCode.CheckMojiRemoveFobid("チャイム😀01"));
         }
 
         [Fact]

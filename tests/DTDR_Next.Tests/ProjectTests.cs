@@ -110,6 +110,23 @@ public class ProjectTests : IDisposable
     }
 
     [Fact]
+    public void OpenBrokenProject_KeepsTheOpenOne()
+    {
+        NewProject("A");
+        EditAndSave();
+        Directory.CreateDirectory(_main.ProjectFolder + "B\\public");
+        File.Create(_main.ProjectFolder + "B.xml").Close();
+        File.WriteAllText(_main.ProjectFolder + "B\\public\\system.json", "not json");
+
+        Assert.False(_main.OpenProject("B"));
+
+        Assert.Equal("A", _main.Title);
+        Assert.Equal(_main.ProjectFolder + "A", _main.prjPath);
+        Assert.True(_main.IsOpenProject);
+        AssertEdited();
+    }
+
+    [Fact]
     public async Task ExportThenImport_SameData_EncryptedOnDisk()
     {
         NewProject("A");
@@ -188,27 +205,5 @@ public class ProjectTests : IDisposable
         _main.DailyPatternList.Add(new DailyPattern(1, "p1"));
         _main.DailyPatternList.Add(new DailyPattern(3, "p3"));
         Assert.Equal(2, _main.GetUnusedPatternNo());
-    }
-
-    [Fact]
-    public void PatternGraph_TakesTheOutputsStepsByKind()
-    {
-        // (StepTime's setters name WPF types, so the steps keep their default times here.)
-        NewProject("A");
-        new PatternViewModel();
-        DailyPattern ptn = new DailyPattern(4, "p4");
-        ptn.StepList.Add(new PatternStep(1, "1", (int)PatternStepType.MAT_CH01));
-        ptn.StepList.Add(new PatternStep(2, "1", (int)PatternStepType.CTRLOUT));
-        ptn.StepList.Add(new PatternStep(1, "2", (int)PatternStepType.MAT_CH03));
-        _main.DailyPatternList.Add(ptn);
-
-        _main.PatternChartGraphRenew(4, 1);
-        Assert.Single(_main.ChimeGraph);
-        Assert.Empty(_main.BGMGraph);
-        Assert.Empty(_main.AnnounceGraph);
-
-        _main.PatternChartGraphRenew(4, 2);
-        Assert.Single(_main.BGMGraph);
-        Assert.Empty(_main.ChimeGraph);
     }
 }

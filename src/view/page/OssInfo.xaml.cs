@@ -50,6 +50,10 @@ namespace DTDR_Next.view.page
 			{
 				this.NAudio.Text = sr.ReadToEnd();
 			}
+			using (StreamReader sr = new StreamReader(Application.GetResourceStream(new Uri("/Licenses/FOSS/PDFsharp.txt", UriKind.Relative)).Stream))
+			{
+				this.PDFsharp.Text = sr.ReadToEnd();
+			}
 			using (StreamReader sr = new StreamReader(Application.GetResourceStream(new Uri("/Licenses/FOSS/WpfAnimatedGif.txt", UriKind.Relative)).Stream))
 			{
 				this.WpfAnimatedGif.Text = sr.ReadToEnd();
