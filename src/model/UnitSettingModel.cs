@@ -79,9 +79,7 @@ namespace DTDR_Next.model
         public List<NameList> BrightnessList { get; set; }
 
         /// <summary>
-        /// The four NtpAddr setters raise no PropertyChanged, unlike the settings below them. A
-        /// bound view only sees a new value when it reads the property again. Equal values still
-        /// set ChangeSysFlg.
+        /// Equal values still set ChangeSysFlg.
         /// </summary>
         private String _NtpAddr1;
         public String NtpAddr1
@@ -90,6 +88,7 @@ namespace DTDR_Next.model
             set
             {
                 _NtpAddr1 = value;
+                NotifyPropertyChanged();
                 DTDR_Next.vm.MainViewModel.Instance.ChangeSysFlg = true;
             }
         }
@@ -100,6 +99,7 @@ namespace DTDR_Next.model
             set
             {
                 _NtpAddr2 = value;
+                NotifyPropertyChanged();
                 DTDR_Next.vm.MainViewModel.Instance.ChangeSysFlg = true;
             }
         }
@@ -111,6 +111,7 @@ namespace DTDR_Next.model
             set
             {
                 _NtpAddr3 = value;
+                NotifyPropertyChanged();
                 DTDR_Next.vm.MainViewModel.Instance.ChangeSysFlg = true;
             }
         }
@@ -122,6 +123,7 @@ namespace DTDR_Next.model
             set
             {
                 _NtpAddr4 = value;
+                NotifyPropertyChanged();
                 DTDR_Next.vm.MainViewModel.Instance.ChangeSysFlg = true;
             }
         }

@@ -835,10 +835,22 @@ namespace DTDR_Next.vm
         }
 
         /// <summary>
-        /// 読んだ増設ユニットを機器に入れ、増設ユニットに選べるアドレス(他の機器)を作る
+        /// 増設ユニットに選べるアドレス(他の機器)を作り、読んだ増設ユニットを機器に入れる。
+        /// 一覧を先に作るので、画面の選択は入れたアドレスを一覧の中に見つける。
         /// </summary>
         public void RenewExtUnitList(UnitControlModel unit)
         {
+            UnitAddrList.Clear();
+            int code = 0;
+            foreach (UnitControlModel item in UnitList)
+            {
+                if (item.Number != unit.Number)
+                {
+                    UnitAddrList.Add(new NameListIp(code, IpOf(item), item.Name ?? ""));
+                    code++;
+                }
+            }
+
             EtherClient client = GetEtherClient(unit);
             List<UnitControlModel> targets = new List<UnitControlModel> { unit };
             UnitControlModel? listUnit = UnitList.FirstOrDefault(x => x.Number == unit.Number);
@@ -852,17 +864,6 @@ namespace DTDR_Next.vm
                 target.ExtUnit2 = client.ExtUnit2Addr;
                 target.ExtUse1 = client.ExtUnit1Status;
                 target.ExtUse2 = client.ExtUnit2Status;
-            }
-
-            UnitAddrList.Clear();
-            int code = 0;
-            foreach (UnitControlModel item in UnitList)
-            {
-                if (item.Number != unit.Number)
-                {
-                    UnitAddrList.Add(new NameListIp(code, IpOf(item), item.Name ?? ""));
-                    code++;
-                }
             }
         }
         #endregion
