@@ -442,14 +442,11 @@ namespace DTDR_Next.vm
                 JkpiLog.OutputLog(LogLevel.TRACE, ex.StackTrace);
                 Title = prevTitle;
                 prjPath = prevPath;
+                // 開いていたプロジェクトを開き直す
                 // (取込みは呼ぶ前に Title を取込み先にしている: 読み直さず、呼び出し側が片付ける)
                 if (wasOpen && prevTitle != title)
                 {
-                    InitNewProject();
-                    UnitSettingViewModel.Instance.LoadSetting();
-                    ChangePage?.Invoke(PAGE_TYPE.HOME);
-                    SaveFlgClear();
-                    NotifyPropertyChanged(string.Empty);
+                    OpenProject(prevTitle);
                 }
                 return false;
             }
