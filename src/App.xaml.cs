@@ -91,9 +91,17 @@ namespace DTDR_Next
                     return;
                 }
             }
+            catch (System.Threading.AbandonedMutexException ex)
+            {
+                // The wait still gives this process ownership of the mutex, so startup continues.
+                _JkpiLog.OutputLog(JKPILOG.LogLevel.Warning, ex.Message);
+            }
             catch (Exception ex)
             {
-                MainViewModel.Instance.JkpiLog.OutputLog(JKPILOG.LogLevel.Error, ex.Message);
+                _JkpiLog.OutputLog(JKPILOG.LogLevel.Error, ex.Message);
+                mutex?.Close();
+                mutex = null;
+                Shutdown();
                 return;
             }
 
