@@ -1,3 +1,5 @@
+using System;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -11,18 +13,16 @@ namespace DTDR_Next.Control
     public partial class PlaceholderTextBox : TextBox
     {
         // BackgroundColorプロパティの依存関係プロパティ
-        private Brush _backgroundColor = Brushes.Transparent;
         /// <summary>
-        /// This CLR wrapper keeps its own field and never touches BackgroundColorProperty, so
-        /// setting it from code fires no change callback; XAML sets the dependency property
-        /// directly.
+        /// This CLR wrapper reads and writes BackgroundColorProperty, so setting it from code
+        /// fires the same change callback as XAML.
         /// </summary>
         public Brush BackgroundColor
         {
-            get { return _backgroundColor; }
+            get { return (Brush)GetValue(BackgroundColorProperty); }
             set
             {
-                _backgroundColor = value;
+                SetValue(BackgroundColorProperty, value);
             }
         }
         public static readonly DependencyProperty BackgroundColorProperty =
@@ -57,21 +57,20 @@ namespace DTDR_Next.Control
         }
 
         // Placeholderプロパティの依存関係プロパティ
-        private string _placeholder = string.Empty;
         public string Placeholder
         {
-            get { return _placeholder; }
+            get { return (string)GetValue(PlaceholderProperty); }
             set
             {
-                _placeholder = value;
+                SetValue(PlaceholderProperty, value);
             }
         }
         public static readonly DependencyProperty PlaceholderProperty =
             DependencyProperty.Register("Placeholder", typeof(string), typeof(PlaceholderTextBox), new PropertyMetadata(null, OnPlaceHolderChanged));
+        private static readonly ConditionalWeakTable<TextBox, Delegate[]> _placeHolderHandlers = new();
         /// <summary>
-        /// Each call builds new delegate instances, so the removals below do not match the handlers
-        /// added by an earlier call. Only TextBox_GotFocus, a static method, is really removed when
-        /// the hint is cleared.
+        /// The handlers added by an earlier call are kept per text box and removed before new
+        /// ones are added, so only the current hint is painted.
         /// </summary>
         private static void OnPlaceHolderChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
@@ -79,6 +78,12 @@ namespace DTDR_Next.Control
                 return;
 
             string newPlaceHolder = e.NewValue as string;
+            if (_placeHolderHandlers.TryGetValue(textbox, out var oldHandlers))
+            {
+                textbox.TextChanged -= (TextChangedEventHandler)oldHandlers[0];
+                textbox.LostFocus -= (RoutedEventHandler)oldHandlers[1];
+                _placeHolderHandlers.Remove(textbox);
+            }
             var eventHandler = CreateEventHandler(newPlaceHolder);
             var lostFocusHandler = CreateLostFocusEventHandler(newPlaceHolder);
 
@@ -94,11 +99,12 @@ namespace DTDR_Next.Control
                 return;
             }
 
-            // Every non-empty value adds another set of handlers without removing the old ones, so
-            // earlier hint texts can still be painted by their own handlers.
+            // Every non-empty value adds one set of handlers; the earlier set was removed above.
             textbox.TextChanged += eventHandler;
             textbox.LostFocus += lostFocusHandler;
+            textbox.GotFocus -= TextBox_GotFocus;
             textbox.GotFocus += TextBox_GotFocus;
+            _placeHolderHandlers.Add(textbox, new Delegate[] { eventHandler, lostFocusHandler });
 
             if (string.IsNullOrEmpty(textbox.Text))
             {
