@@ -62,8 +62,8 @@ namespace DTDR_Next.Control
             }
             else
             {
-                // Every output other than 1 lands here, and for any value but 2 the filter hides
-                // every PatternStep.
+                // Every output other than 1 lands here; output 0 shows every PatternStep, and for
+                // any value but 0 or 2 the filter hides every PatternStep.
                 Ptn = _MainVM.GetPattern(no);
                 if (Ptn != null)
                 {
@@ -73,7 +73,7 @@ namespace DTDR_Next.Control
                         if (target is PatternStep item)
                         {
                             // Output이 "2"이면 표시
-                            return (output == 2 && item.Output == "2");
+                            return (output == 0 || (output == 2 && item.Output == "2"));
                         }
                         return true; // 다른 타입은 모두 표시
                     };
