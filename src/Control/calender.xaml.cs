@@ -224,6 +224,8 @@ namespace DTDR_Next.Control
             if (!EnableSelect)
             {
                 this.SelectType = s;
+                dayCount = 0;
+                ClearRepeatDay();
                 this.CalendarContainer1.Children.Clear();
                 this.CalendarContainerHeader.Children.Clear();
                 InitScrollOffset();
@@ -486,7 +488,8 @@ namespace DTDR_Next.Control
 
         /// <summary>
         /// Changing the year drops individual picks and redraws the grid. ClearSelectDay turns pick
-        /// mode off, so it is turned back on here. The builder recomputes the repeat days.
+        /// mode off, so it is turned back on here. The repeat days are collected again
+        /// from scratch.
         /// </summary>
         private void cbYear_SelectionChanged1(object sender, SelectionChangedEventArgs e)
         {
@@ -497,6 +500,8 @@ namespace DTDR_Next.Control
                     ClearSelectDay();
                     EnableSelect = true;
                 }
+                dayCount = 0;
+                ClearRepeatDay();
 
                 if (DispType == 0)
                 {
