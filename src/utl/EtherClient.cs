@@ -816,6 +816,8 @@ namespace DTDR_Next.utl
                                 await Task.Delay(SLEEP_TIME);
                                 _RW_Client.Dispose();
                                 _RW_Client = null;
+                                _PUSH_Client.Dispose();
+                                _PUSH_Client = null;
 
                                 return reslt;
                             } else
