@@ -2388,7 +2388,7 @@ namespace DTDR_Next.view.page
         }
 
         /// <summary>
-        /// Reads FunctionList[SelectFuncNo] when the queued work runs, so it expects a slot to be
+        /// Reads FunctionList[SelectFuncNo] when the queued work runs, if a slot is still
         /// selected at that moment.
         /// </summary>
         private void PlaceholderTextBox_LostFocus(object sender, RoutedEventArgs e)
@@ -2404,7 +2404,10 @@ namespace DTDR_Next.view.page
                     InitName();
                     SaveFuncBtn_Click(false);
                 }
-                tempFunc.Name = FunctionList[SelectFuncNo].Name; // 保存時切り詰め文字列を登録
+                if (SelectFuncNo != -1)
+                {
+                    tempFunc.Name = FunctionList[SelectFuncNo].Name; // 保存時切り詰め文字列を登録
+                }
                 }, System.Windows.Threading.DispatcherPriority.Background);
         }
 
