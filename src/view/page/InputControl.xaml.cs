@@ -1714,8 +1714,7 @@ namespace DTDR_Next.view.page
             // Same layout as btnCnt: grid*48 + output unit*16 + row. For example, a click in the
             // main grid on row 4 while showing ext1 outputs gives 0*48 + 1*16 + 4 = 20.
             int CtrlLn = unit * 16 + index + plus * 48;    //項目総数込みの計算
-            // index is the grid's SelectedIndex. The clicked row has to be selected for the right
-            // item to change.
+            // index is the position in the grid of the row whose button was clicked.
             var item = inputGrid.Items[index] as FunctionData;
             if (item != null)
             {
@@ -1984,9 +1983,9 @@ namespace DTDR_Next.view.page
         private void OutBtn1_Clicked(System.Object sender, System.Windows.RoutedEventArgs e)
         {
             //ボタンの色を設定
-            int index = InputSetting.SelectedIndex;
+            int index = InputSetting.Items.IndexOf(((FrameworkElement)sender).DataContext);
             // Column 11 is terminal 1. The handlers below differ only in the column and in which
-            // grid's selection they read.
+            // grid they read.
             ChangeOutputBtnColor(11, index, DispCtrloutNum);
         }
         /// <summary>
@@ -1995,7 +1994,7 @@ namespace DTDR_Next.view.page
         private void OutBtn1Sub1_Clicked(System.Object sender, System.Windows.RoutedEventArgs e)
         {
             //ボタンの色を設定
-            int index = InputSettingSub1.SelectedIndex;
+            int index = InputSettingSub1.Items.IndexOf(((FrameworkElement)sender).DataContext);
             ChangeOutputBtnColor(11, index, DispCtrloutNum);
         }
         /// <summary>
@@ -2004,7 +2003,7 @@ namespace DTDR_Next.view.page
         private void OutBtn1Sub2_Clicked(System.Object sender, System.Windows.RoutedEventArgs e)
         {
             //ボタンの色を設定
-            int index = InputSettingSub2.SelectedIndex;
+            int index = InputSettingSub2.Items.IndexOf(((FrameworkElement)sender).DataContext);
             ChangeOutputBtnColor(11, index, DispCtrloutNum);
         }
         /// <summary>
@@ -2013,19 +2012,19 @@ namespace DTDR_Next.view.page
         private void OutBtn2_Clicked(System.Object sender, System.Windows.RoutedEventArgs e)
         {
             //ボタンの色を設定
-            int index = InputSetting.SelectedIndex;
+            int index = InputSetting.Items.IndexOf(((FrameworkElement)sender).DataContext);
             ChangeOutputBtnColor(12, index,DispCtrloutNum);
         }
         private void OutBtn2Sub1_Clicked(System.Object sender, System.Windows.RoutedEventArgs e)
         {
             //ボタンの色を設定
-            int index = InputSettingSub1.SelectedIndex;
+            int index = InputSettingSub1.Items.IndexOf(((FrameworkElement)sender).DataContext);
             ChangeOutputBtnColor(12, index, DispCtrloutNum);
         }
         private void OutBtn2Sub2_Clicked(System.Object sender, System.Windows.RoutedEventArgs e)
         {
             //ボタンの色を設定
-            int index = InputSettingSub2.SelectedIndex;
+            int index = InputSettingSub2.Items.IndexOf(((FrameworkElement)sender).DataContext);
             ChangeOutputBtnColor(12, index, DispCtrloutNum);
         }
         /// <summary>
@@ -2034,19 +2033,19 @@ namespace DTDR_Next.view.page
         private void OutBtn3_Clicked(System.Object sender, System.Windows.RoutedEventArgs e)
         {
             //ボタンの色を設定
-            int index = InputSetting.SelectedIndex;
+            int index = InputSetting.Items.IndexOf(((FrameworkElement)sender).DataContext);
             ChangeOutputBtnColor(13, index, DispCtrloutNum);
         }
         private void OutBtn3Sub1_Clicked(System.Object sender, System.Windows.RoutedEventArgs e)
         {
             //ボタンの色を設定
-            int index = InputSettingSub1.SelectedIndex;
+            int index = InputSettingSub1.Items.IndexOf(((FrameworkElement)sender).DataContext);
             ChangeOutputBtnColor(13, index, DispCtrloutNum);
         }
         private void OutBtn3Sub2_Clicked(System.Object sender, System.Windows.RoutedEventArgs e)
         {
             //ボタンの色を設定
-            int index = InputSettingSub2.SelectedIndex;
+            int index = InputSettingSub2.Items.IndexOf(((FrameworkElement)sender).DataContext);
             ChangeOutputBtnColor(13, index, DispCtrloutNum);
         }
         /// <summary>
@@ -2055,19 +2054,19 @@ namespace DTDR_Next.view.page
         private void OutBtn4_Clicked(System.Object sender, System.Windows.RoutedEventArgs e)
         {
             //ボタンの色を設定
-            int index = InputSetting.SelectedIndex;
+            int index = InputSetting.Items.IndexOf(((FrameworkElement)sender).DataContext);
             ChangeOutputBtnColor(14, index, DispCtrloutNum);
         }
         private void OutBtn4Sub1_Clicked(System.Object sender, System.Windows.RoutedEventArgs e)
         {
             //ボタンの色を設定
-            int index = InputSettingSub1.SelectedIndex;
+            int index = InputSettingSub1.Items.IndexOf(((FrameworkElement)sender).DataContext);
             ChangeOutputBtnColor(14, index, DispCtrloutNum);
         }
         private void OutBtn4Sub2_Clicked(System.Object sender, System.Windows.RoutedEventArgs e)
         {
             //ボタンの色を設定
-            int index = InputSettingSub2.SelectedIndex;
+            int index = InputSettingSub2.Items.IndexOf(((FrameworkElement)sender).DataContext);
             ChangeOutputBtnColor(14, index, DispCtrloutNum);
         }
         /// <summary>
@@ -2076,19 +2075,19 @@ namespace DTDR_Next.view.page
         private void OutBtn5_Clicked(System.Object sender, System.Windows.RoutedEventArgs e)
         {
             //ボタンの色を設定
-            int index = InputSetting.SelectedIndex;
+            int index = InputSetting.Items.IndexOf(((FrameworkElement)sender).DataContext);
             ChangeOutputBtnColor(15, index, DispCtrloutNum);
         }
         private void OutBtn5Sub1_Clicked(System.Object sender, System.Windows.RoutedEventArgs e)
         {
             //ボタンの色を設定
-            int index = InputSettingSub1.SelectedIndex;
+            int index = InputSettingSub1.Items.IndexOf(((FrameworkElement)sender).DataContext);
             ChangeOutputBtnColor(15, index, DispCtrloutNum);
         }
         private void OutBtn5Sub2_Clicked(System.Object sender, System.Windows.RoutedEventArgs e)
         {
             //ボタンの色を設定
-            int index = InputSettingSub2.SelectedIndex;
+            int index = InputSettingSub2.Items.IndexOf(((FrameworkElement)sender).DataContext);
             ChangeOutputBtnColor(15, index, DispCtrloutNum);
         }
         /// <summary>
@@ -2097,19 +2096,19 @@ namespace DTDR_Next.view.page
         private void OutBtn6_Clicked(System.Object sender, System.Windows.RoutedEventArgs e)
         {
             //ボタンの色を設定
-            int index = InputSetting.SelectedIndex;
+            int index = InputSetting.Items.IndexOf(((FrameworkElement)sender).DataContext);
             ChangeOutputBtnColor(16, index, DispCtrloutNum);
         }
         private void OutBtn6Sub1_Clicked(System.Object sender, System.Windows.RoutedEventArgs e)
         {
             //ボタンの色を設定
-            int index = InputSettingSub1.SelectedIndex;
+            int index = InputSettingSub1.Items.IndexOf(((FrameworkElement)sender).DataContext);
             ChangeOutputBtnColor(16, index, DispCtrloutNum);
         }
         private void OutBtn6Sub2_Clicked(System.Object sender, System.Windows.RoutedEventArgs e)
         {
             //ボタンの色を設定
-            int index = InputSettingSub2.SelectedIndex;
+            int index = InputSettingSub2.Items.IndexOf(((FrameworkElement)sender).DataContext);
             ChangeOutputBtnColor(16, index, DispCtrloutNum);
         }
         /// <summary>
@@ -2118,19 +2117,19 @@ namespace DTDR_Next.view.page
         private void OutBtn7_Clicked(System.Object sender, System.Windows.RoutedEventArgs e)
         {
             //ボタンの色を設定
-            int index = InputSetting.SelectedIndex;
+            int index = InputSetting.Items.IndexOf(((FrameworkElement)sender).DataContext);
             ChangeOutputBtnColor(17, index, DispCtrloutNum);
         }
         private void OutBtn7Sub1_Clicked(System.Object sender, System.Windows.RoutedEventArgs e)
         {
             //ボタンの色を設定
-            int index = InputSettingSub1.SelectedIndex;
+            int index = InputSettingSub1.Items.IndexOf(((FrameworkElement)sender).DataContext);
             ChangeOutputBtnColor(17, index, DispCtrloutNum);
         }
         private void OutBtn7Sub2_Clicked(System.Object sender, System.Windows.RoutedEventArgs e)
         {
             //ボタンの色を設定
-            int index = InputSettingSub2.SelectedIndex;
+            int index = InputSettingSub2.Items.IndexOf(((FrameworkElement)sender).DataContext);
             ChangeOutputBtnColor(17, index, DispCtrloutNum);
         }
         /// <summary>
@@ -2139,19 +2138,19 @@ namespace DTDR_Next.view.page
         private void OutBtn8_Clicked(System.Object sender, System.Windows.RoutedEventArgs e)
         {
             //ボタンの色を設定
-            int index = InputSetting.SelectedIndex;
+            int index = InputSetting.Items.IndexOf(((FrameworkElement)sender).DataContext);
             ChangeOutputBtnColor(18, index, DispCtrloutNum);
         }
         private void OutBtn8Sub1_Clicked(System.Object sender, System.Windows.RoutedEventArgs e)
         {
             //ボタンの色を設定
-            int index = InputSettingSub1.SelectedIndex;
+            int index = InputSettingSub1.Items.IndexOf(((FrameworkElement)sender).DataContext);
             ChangeOutputBtnColor(18, index, DispCtrloutNum);
         }
         private void OutBtn8Sub2_Clicked(System.Object sender, System.Windows.RoutedEventArgs e)
         {
             //ボタンの色を設定
-            int index = InputSettingSub2.SelectedIndex;
+            int index = InputSettingSub2.Items.IndexOf(((FrameworkElement)sender).DataContext);
             ChangeOutputBtnColor(18, index, DispCtrloutNum);
         }
 
