@@ -1799,6 +1799,10 @@ namespace DTDR_Next.view.page
 
             if (tmp != null)
             {
+                if (CopyPatternType == -1)
+                {
+                    return;
+                }
                 // The target's steps are replaced, not merged, and the target takes the source's
                 // name.
                 tmp.StepList = new ObservableCollection<PatternStep>();
