@@ -1513,10 +1513,10 @@ namespace DTDR_Next.view.page
         private void PlayStop()
         {
             // Called before every list edit so that the playback thread, which indexes
-            // EditStepList, is asked to stop first. While a device is playing, this only posts
-            // STOP and leaves the button swap to PlayTask's finally block. Otherwise it restores
-            // the play button at once.
-            if (wout != null && wout.PlaybackState == NAudio.Wave.PlaybackState.Playing)
+            // EditStepList, is asked to stop first. While playback runs, a gap included, this only
+            // posts STOP and leaves the button swap to PlayTask's finally block. Otherwise it
+            // restores the play button at once.
+            if (wout != null && (PlayInstruct != (int)PLAY_ACTION.INIT || wout.PlaybackState == NAudio.Wave.PlaybackState.Playing))
             {
                 PlayInstruct = (int)PLAY_ACTION.STOP;
             }
