@@ -846,6 +846,7 @@ namespace DTDR_Next.view.page
 
 
 
+                this.PlayInstruct = (int)PLAY_ACTION.STOP;
                 this.StopBtn.Visibility = Visibility.Hidden;
                 this.PlayBtn.Visibility = Visibility.Visible;
                 this.NextButton.IsEnabled = false;
