@@ -60,9 +60,8 @@ namespace DTDR_Next.view.page
             // such test.
             if (_MainVM.ShownPageType == "EXPORT")
             {
-                // The row checkbox has no binding of its own, so the handler updates whichever row
-                // is selected in the grid.
-                if (UnitListDrid.SelectedItem is model.UnitControlModel item)
+                // The handler updates the row that the clicked checkbox belongs to.
+                if ((sender as FrameworkElement)?.DataContext is model.UnitControlModel item)
                 {
                     if (item is not null)
                     {
@@ -73,7 +72,7 @@ namespace DTDR_Next.view.page
         }
         private void SelectUnitCheck_UnChecked(object sender, RoutedEventArgs e)
         {
-            if (UnitListDrid.SelectedItem is model.UnitControlModel item)
+            if ((sender as FrameworkElement)?.DataContext is model.UnitControlModel item)
             {
                 if (item is not null)
                 {
@@ -125,8 +124,7 @@ namespace DTDR_Next.view.page
             if (dialog.Result == true)
             {
                 await UseMask();
-                // Clears the grid selection before sending, so a checkbox event fired during the
-                // transfer finds no selected item and leaves SelectUnit unchanged.
+                // Clears the grid selection before sending.
                 UnitListDrid.SelectedIndex = -1;
                 await _TransferVM.SendDataStart();                
                 ClearMask();
