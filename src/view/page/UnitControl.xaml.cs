@@ -2078,6 +2078,9 @@ namespace DTDR_Next.view.page
             // was not already checked.
             OpeFuncBtn.IsChecked = true;
 
+            bool transferStarted = false;
+            try
+            {
             await _UnitVM.GetFunctionParam();
             int getStatus = await _UnitVM.GetFunctionStatus();
             if (getStatus == 0)
@@ -2138,10 +2141,12 @@ namespace DTDR_Next.view.page
             // The playlist and audio list requests run inside one TransferStart and TransferEnd
             // pair.
             await _UnitVM.TransferStart(_UnitVM.EditUnit);//通信スタート前
+            transferStarted = true;
             if (await _UnitVM.GetPlaylist(_UnitVM.EditUnit.Number) == -1)
             {
                 // On failure the transfer is ended before the unit is disconnected, and play
                 // parameters are not fetched.
+                transferStarted = false;
                 await _UnitVM.TransferEnd(_UnitVM.EditUnit);//通信完了後
                 foreach (var item in _UnitVM.UnitList)
                 {
@@ -2155,6 +2160,7 @@ namespace DTDR_Next.view.page
             // Same handling when the internal audio list cannot be fetched.
             if (await _UnitVM.GetAudioList(_UnitVM.EditUnit.Number, "internal", false) == -1)
             {
+                transferStarted = false;
                 await _UnitVM.TransferEnd(_UnitVM.EditUnit);//通信完了後
                 foreach (var item in _UnitVM.UnitList)
                 {
@@ -2175,7 +2181,26 @@ namespace DTDR_Next.view.page
 
             await _UnitVM.GetIntrPlayParam();
             #endregion
+            transferStarted = false;
             await _UnitVM.TransferEnd(_UnitVM.EditUnit);//通信完了後
+            }
+            catch (System.Exception ex)
+            {
+                _MainVM.JkpiLog.OutputLog(JKPILOG.LogLevel.ERROR, ex.Message);
+                _MainVM.JkpiLog.OutputLog(JKPILOG.LogLevel.DEBUG, ex.StackTrace);
+                if (transferStarted)
+                {
+                    try
+                    {
+                        await _UnitVM.TransferEnd(_UnitVM.EditUnit);//通信完了後
+                    }
+                    catch (System.Exception ex2)
+                    {
+                        _MainVM.JkpiLog.OutputLog(JKPILOG.LogLevel.ERROR, ex2.Message);
+                        _MainVM.JkpiLog.OutputLog(JKPILOG.LogLevel.DEBUG, ex2.StackTrace);
+                    }
+                }
+            }
         }
 
         private async void UnitTab3_Checked(object sender, RoutedEventArgs e)
