@@ -87,9 +87,9 @@ namespace DTDR_Next.view.page
         // （perviewの時点で弾くことで余計な処理をしなくて済む）
         private void TBAddr_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            // Keystrokes with no digit are rejected here, and paste is blocked below, so that the
+            // Input that is not all digits is rejected here, and paste is blocked below, so that the
             // LostFocus handlers can parse the text as a number.
-            e.Handled = !new Regex("[0-9]").IsMatch(e.Text);
+            e.Handled = !new Regex("^[0-9]+$").IsMatch(e.Text);
         }
         // 入力値を見てハンドルするかどうかを決める。
         // Pasteコマンドはもらわないようにする（文字列の貼り付けもさせない）
