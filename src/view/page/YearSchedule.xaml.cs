@@ -1166,7 +1166,8 @@ namespace DTDR_Next.view.page
                                 _dt.Year <= _holiday_temp.Year)
                             {
                                 // 祝日文字列の文字数チェック
-                                string _temp_holinm = CharacterCode.CheckMojiLength(_reder_ary[1], 8);
+                                string _temp_holinm = CharacterCode.CheckMojiLength(
+                                    _reder_ary.Length > 1 ? _reder_ary[1] : "", 8);
 
                                 // 既存祝日チェック
                                 if (1 == _MainVM.CheckHolidayExist(_holiday_temp))
