@@ -1140,6 +1140,8 @@ namespace DTDR_Next.vm
         private void DoEdit(WaitProcess process, int first)
         {
             int result = 0;
+            try
+            {
             // Steps run strictly in order 1 to 7, each reading the previous step's output.
             // Example: if all seven are "処理しない", result stays 0. If step 2 succeeds and step 3
             // fails, result is -1 and steps 4 to 7 never run. If step 1 succeeds and the rest are
@@ -1178,6 +1180,14 @@ namespace DTDR_Next.vm
             editResult = result;
 
             process.Dispatcher.Invoke((Action)(() => { process.Close(); }));
+            }
+            catch (Exception e)
+            {
+                _MainVM.JkpiLog.OutputLog(JKPILOG.LogLevel.FATAL, e.Message);
+                _MainVM.JkpiLog.OutputLog(JKPILOG.LogLevel.DEBUG, e.StackTrace);
+                editResult = -1;
+                process.Dispatcher.Invoke((Action)(() => { process.Close(); }));
+            }
         }
 
         public int FileEdit(int first)
