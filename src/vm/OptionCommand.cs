@@ -36,6 +36,7 @@ namespace DTDR_Next.vm
             // The parameter must be a string or null, because any other type throws
             // InvalidCastException before the handler runs.
             ExecuteHandler?.Invoke((string)parameter);
+            _action?.Invoke();
         }
     }
 
