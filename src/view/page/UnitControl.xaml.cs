@@ -1737,9 +1737,9 @@ namespace DTDR_Next.view.page
         }
         private void TBAddr_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            // Text with no digit is rejected. Pasted text does not pass through this event, so
-            // paste is blocked separately.
-            e.Handled = !Regex.IsMatch(e.Text, "[0-9]");
+            // Text that is not all digits is rejected. Pasted text does not pass through this
+            // event, so paste is blocked separately.
+            e.Handled = !Regex.IsMatch(e.Text, "^[0-9]+$");
         }
         private void TBAddre_PreviewExecuted(object sender, ExecutedRoutedEventArgs e)
         {
