@@ -42,8 +42,6 @@ namespace DTDR_Next.vm
 
         #region 画面・ログ
         public JKPILogging JkpiLog { get; set; }
-        // 年間スケジュール画面が使う名前 (同じロガー)
-        public JKPILogging FenlaniaLog => JkpiLog;
         public Window MainOwner { get; set; }
         public Pattern PatternView { get; set; }
         public Action<PAGE_TYPE> ChangePage { get; set; }

@@ -982,8 +982,8 @@ namespace DTDR_Next.view.page
                         }
                         catch (System.Exception exTrace)
                         {
-                            _MainVM.FenlaniaLog.OutputLog(JKPILOG.LogLevel.Warn, exTrace.Message);
-                            _MainVM.FenlaniaLog.OutputLog(JKPILOG.LogLevel.Info, exTrace.StackTrace);
+                            _MainVM.JkpiLog.OutputLog(JKPILOG.LogLevel.Warn, exTrace.Message);
+                            _MainVM.JkpiLog.OutputLog(JKPILOG.LogLevel.Info, exTrace.StackTrace);
                         }
                     }
                 }
@@ -1288,7 +1288,7 @@ namespace DTDR_Next.view.page
             // 繰り返しチェックボックスは絶対に操作カレンダーと 同期するようにしておく
             CheckRepeat.DataContext = calenderControl.DataContext;
             // ログを出す
-            _MainVM.FenlaniaLog.OutputLog(JKPILOG.LogLevel.Trace, "年間スケジュール編集開始");
+            _MainVM.JkpiLog.OutputLog(JKPILOG.LogLevel.Trace, "年間スケジュール編集開始");
         }
         void IOverlayDark.Show()
         {
