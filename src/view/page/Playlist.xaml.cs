@@ -1287,14 +1287,14 @@ namespace DTDR_Next.view.page
         private void PlayTask()
         {
             // Runs on a thread-pool thread and plays EditStepList from PlaySelectListNo to the
-            // end. closeNo indexes EditStepList and num is the row selected in the grid. The skip
-            // branch and PlaySubTask always change both by the same amount, so closeNo == num
-            // holds on every pass. Grid changes go through Dispatcher.Invoke because the controls
+            // end. stepIndex indexes EditStepList and num is the row selected in the grid. The
+            // skip branch and PlaySubTask always change both by the same amount, so stepIndex ==
+            // num holds on every pass. Grid changes go through Dispatcher.Invoke because the controls
             // belong to the UI thread.
             int num = PlaySelectListNo;
             wout = new NAudio.Wave.WaveOut();
             bool RevFlg = false;
-            int closeNo = num;
+            int stepIndex = num;
 
             //リスト位置へシーク
             this.Dispatcher.Invoke(new Action(() =>
@@ -1314,10 +1314,10 @@ namespace DTDR_Next.view.page
             try
             {
                 //リストが続く限りループ
-                while (closeNo < EditStepList.Count)
+                while (stepIndex < EditStepList.Count)
                 {
-                    PlaylistStep s = EditStepList[closeNo];
-                    if (closeNo == num)
+                    PlaylistStep s = EditStepList[stepIndex];
+                    if (stepIndex == num)
                     {
                         string path = "";
                         //非設定時無視
@@ -1326,7 +1326,7 @@ namespace DTDR_Next.view.page
                             // Steps with no file chosen are skipped with no sound and no gap, and
                             // the selection moves on. That covers Id below 1, which a newly added
                             // step has, and a null play name.
-                            closeNo++;
+                            stepIndex++;
                             num++;
                             this.Dispatcher.Invoke(new Action(() =>
                             {
@@ -1375,7 +1375,7 @@ namespace DTDR_Next.view.page
                                     // is 10, and BlankMS is added unscaled. Example: 1 min 2 s 3
                                     // gives 600 + 20 + 3 = 623 units, about 62.3 s of silence.
                                     int blank = s.BlankMin * 600 + s.BlankSec * 10 + s.BlankMS;
-                                    if (PlaySubTask(ref closeNo, ref num, ref RevFlg, blank) != 0)
+                                    if (PlaySubTask(ref stepIndex, ref num, ref RevFlg, blank) != 0)
                                     {
                                         return;
                                     }
@@ -1432,7 +1432,7 @@ namespace DTDR_Next.view.page
                                 using (NAudio.Wave.AudioFileReader reader = new NAudio.Wave.AudioFileReader(path))
                                 {
                                     wout.Init(reader);
-                                    if (PlaySubTask(ref closeNo, ref num, ref RevFlg, bl) != 0)
+                                    if (PlaySubTask(ref stepIndex, ref num, ref RevFlg, bl) != 0)
                                     {
                                         return;
                                     }
@@ -1459,7 +1459,7 @@ namespace DTDR_Next.view.page
                                         using (NAudio.Wave.WaveStream reader = new NAudio.Wave.WaveFileReader(tmpStream))
                                         {
                                             wout.Init(reader);
-                                            if (PlaySubTask(ref closeNo, ref num, ref RevFlg, bl) != 0)
+                                            if (PlaySubTask(ref stepIndex, ref num, ref RevFlg, bl) != 0)
                                             {
                                                 return;
                                             }

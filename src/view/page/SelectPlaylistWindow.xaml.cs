@@ -107,9 +107,7 @@ namespace DTDR_Next.view.page
             // grid. The flag is true only for the local list.
             foreach (var item in PlayList)
             {
-                bool royalty = false;
-                if (!ext) { royalty = true; }
-                item.CheckPlayTime(royalty);
+                item.CheckPlayTime(!ext);
             }
 
             this.DataContext = this;
@@ -207,8 +205,7 @@ namespace DTDR_Next.view.page
             }
             else
             {
-                var unitQonfigVM = UnitContViewModel.Instance;
-                unitQonfigVM.StopRemotePlay();
+                UnitContViewModel.Instance.StopRemotePlay();
             }
 
             this.Close();
@@ -298,8 +295,7 @@ namespace DTDR_Next.view.page
 
             if (!playLocalFile)
             {
-                var unitQonfigVM = UnitContViewModel.Instance;
-                unitQonfigVM.StopRemotePlay();
+                UnitContViewModel.Instance.StopRemotePlay();
             }
 
         }
@@ -310,8 +306,7 @@ namespace DTDR_Next.view.page
 
             if (!playLocalFile)
             {
-                var unitQonfigVM = UnitContViewModel.Instance;
-                unitQonfigVM.StopRemotePlay();
+                UnitContViewModel.Instance.StopRemotePlay();
             }
         }
 
@@ -747,29 +742,29 @@ namespace DTDR_Next.view.page
                         playLocalFile = false;
 
                         // StorageType
-                        string? src;
+                        string? media;
                         // SrcFolder 0 means internal storage; any other value means the SD folder.
-                        if (item.SrcFolder == 0) { src = "internal"; }
-                        else { src = "sd"; }
+                        if (item.SrcFolder == 0) { media = "internal"; }
+                        else { media = "sd"; }
 
                         // AudioType
-                        string? pth;
-                        if (item.Type == 1) { pth = "chime"; }
-                        else if (item.Type == 2) { pth = "chime"; }
-                        else { pth = "bgm"; }
+                        string? type;
+                        if (item.Type == 1) { type = "chime"; }
+                        else if (item.Type == 2) { type = "chime"; }
+                        else { type = "bgm"; }
 
-                        var unitQonfigVM = UnitContViewModel.Instance;
+                        var unitContVM = UnitContViewModel.Instance;
                         // Cleared before the request so that the loop below waits for the reply to
                         // this step. The wait polls every 100 ms with no time limit.
-                        unitQonfigVM.PreparePlayFlg = false;
+                        unitContVM.PreparePlayFlg = false;
 
-                        await unitQonfigVM.ReadyRemotePlay("user", src, pth, item.TmpPlayName);
+                        await unitContVM.ReadyRemotePlay("user", media, type, item.TmpPlayName);
 
                         while (true)
                         {
-                            if (unitQonfigVM.PreparePlayFlg)
+                            if (unitContVM.PreparePlayFlg)
                             {
-                                await unitQonfigVM.SeverReadyPlayFile(item.TmpPlayName);
+                                await unitContVM.SeverReadyPlayFile(item.TmpPlayName);
                                 break;
                             }
                             await Task.Delay(100);
@@ -837,8 +832,7 @@ namespace DTDR_Next.view.page
                 }
                 else
                 {
-                    var unitQonfigVM = UnitContViewModel.Instance;
-                    unitQonfigVM.StopRemotePlay();
+                    UnitContViewModel.Instance.StopRemotePlay();
                     this.PlayInstruct = (int)PLAY_ACTION.STOP;
                     return;
                 }
