@@ -244,7 +244,7 @@ namespace DTDR_Next.vm
                             LoadProject();
 
                             Title = importName;
-                            ViewSideMaskAct();
+                            ViewSideUnMaskAct();
                             // If the imported project fails to open, its folder and .xml file are
                             // deleted and the title is cleared, so nothing half-imported remains.
                             if (OpenProject(Title) == false)
@@ -363,7 +363,7 @@ namespace DTDR_Next.vm
                                 UnitSettingViewModel.Instance.LoadSetting();
                                 LoadProject();
 
-                                ViewSideMaskAct();
+                                ViewSideUnMaskAct();
 
                                 SaveFlgClear();
                                 string log = "新規プロジェクト作成_" + getName;

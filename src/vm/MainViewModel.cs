@@ -45,7 +45,7 @@ namespace DTDR_Next.vm
         public Window MainOwner { get; set; }
         public Pattern PatternView { get; set; }
         public Action<PAGE_TYPE> ChangePage { get; set; }
-        public Action ViewSideMaskAct { get; set; }
+        public Action ViewSideUnMaskAct { get; set; }
         public Action ViewSideUseMaskAct { get; set; }
 
         private object _MainWindowPage;
@@ -428,7 +428,7 @@ namespace DTDR_Next.vm
                 UnitSettingViewModel.Instance.LoadSetting();
 
                 ChangePage?.Invoke(PAGE_TYPE.HOME);
-                ViewSideMaskAct?.Invoke();
+                ViewSideUnMaskAct?.Invoke();
                 IsOpenProject = true;
                 SaveFlgClear();
                 NotifyPropertyChanged(string.Empty);

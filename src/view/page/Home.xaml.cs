@@ -26,7 +26,7 @@ namespace DTDR_Next.view.page
             this.MenuBtn1.IsChecked = true;
 
             // Viewからプロジェクトオープン/クローズ出来るように
-            MainViewModel.Instance.ViewSideMaskAct = UnMask;
+            MainViewModel.Instance.ViewSideUnMaskAct = UnMask;
             MainViewModel.Instance.ViewSideUseMaskAct = Mask;
             //ビルド時間　作る度勝手に変える！！！
             Version version = Assembly.GetExecutingAssembly().GetName().Version;
