@@ -53,8 +53,8 @@ namespace DTDR_Next
 
         private void Application_Startup(object sender, StartupEventArgs e)
         {
-            string ?SettingDir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
-            SettingDir = Path.Combine(SettingDir, @"JKPI\ZS700DA\Log");
+            string ?logDir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
+            logDir = Path.Combine(logDir, @"JKPI\ZS700DA\Log");
             _JkpiLog = new JKPILOG.JKPILogging()
             {
                 LogLevel = JKPILOG.LogLevel.Information,
@@ -62,7 +62,7 @@ namespace DTDR_Next
                 AssemblyName = "ZS700DA",
                 KeepDay = 180,
                 Separation = JKPILOG.JkSeparationType.Comma,
-                Path = SettingDir,
+                Path = logDir,
             };
 
             // ログ設定値を読み込み
@@ -175,8 +175,8 @@ namespace DTDR_Next
             // This thread is not a background thread, so it keeps the process alive until its loop
             // sees the UI thread end. That check runs once a second, so it can lag the UI thread
             // by up to about 1000 ms.
-            System.Threading.Thread threadDbManager = new System.Threading.Thread(theadComCheck);
-            threadDbManager.Start();
+            System.Threading.Thread threadComCheck = new System.Threading.Thread(theadComCheck);
+            threadComCheck.Start();
 
             this.MainWindow.Show();
 

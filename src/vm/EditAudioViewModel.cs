@@ -769,8 +769,7 @@ namespace DTDR_Next.vm
                     }
 
                     //ファイルサイズが上限を超えた場合は、登録不可。
-                    var javInfo = new System.IO.FileInfo(TempOldFile);
-                    long length = javInfo.Length;
+                    long length = new System.IO.FileInfo(TempOldFile).Length;
                     // Files of 1036800000 bytes or more are refused: analyzeResult becomes -1 even
                     // though the conversion itself succeeded.
                     if (1036800000 <= length)
@@ -1137,7 +1136,7 @@ namespace DTDR_Next.vm
         //--------------------------------------
         //  編集実行
         //--------------------------------------
-        private void DoEdit(WaitProcess process, int first)
+        private void DoEdit(WaitProcess process, int edited)
         {
             int result = 0;
             try
@@ -1190,7 +1189,7 @@ namespace DTDR_Next.vm
             }
         }
 
-        public int FileEdit(int first)
+        public int FileEdit(int edited)
         {
             //音声試聴中の場合は、エラー
             if ((woe != null) && (woe.PlaybackState == PlaybackState.Playing))
@@ -1203,9 +1202,9 @@ namespace DTDR_Next.vm
                 return 0;
             }
 
-            if (first != 0)
+            if (edited != 0)
             {
-                // A non-zero first re-runs the analysis from the original file, so the edit chain
+                // A non-zero edited re-runs the analysis from the original file, so the edit chain
                 // starts from unedited audio. With 0, the chain is applied on top of the current
                 // temp.wav and the edits stack.
                 AnalyzeAudio(OriginalFilePath);
@@ -1216,7 +1215,7 @@ namespace DTDR_Next.vm
 
             Task task2 = new Task(() => {
                 //処理待ち表示
-                DoEdit(wind2, first);
+                DoEdit(wind2, edited);
             });
             task2.Start();
 

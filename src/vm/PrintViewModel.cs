@@ -1123,7 +1123,7 @@ namespace DTDR_Next.vm
         /// <returns>表紙データ追加後の印刷データ</returns>
         public FixedDocument CreateCover(FixedDocument doc)
         {
-            PrintCover myWeek = new PrintCover();
+            PrintCover cover = new PrintCover();
 
             // A4サイズのページを作成
             FixedPage fixedPage = new FixedPage
@@ -1134,7 +1134,7 @@ namespace DTDR_Next.vm
 
             PageContent pageContent = new PageContent();
 
-            fixedPage.Children.Add(myWeek);
+            fixedPage.Children.Add(cover);
             pageContent.Child = fixedPage;
             
             //印刷データにデータを追加
@@ -1178,7 +1178,7 @@ namespace DTDR_Next.vm
             // Unit settings always take two pages, in the order of page 0 and then page 1.
             for (int i = 0; i < 2; i++)
             {
-                UserControl myWeek = GenerateUnitInfo(i);
+                UserControl unitPage = GenerateUnitInfo(i);
                 // A4サイズのページを作成
                 FixedPage fixedPage = new FixedPage
                 {
@@ -1188,7 +1188,7 @@ namespace DTDR_Next.vm
 
                 PageContent pageContent = new PageContent();
 
-                fixedPage.Children.Add(myWeek);
+                fixedPage.Children.Add(unitPage);
                 pageContent.Child = fixedPage;
                 //印刷データにデータを追加
                 doc.Pages.Add(pageContent);

@@ -1112,9 +1112,9 @@ namespace DTDR_Next.view.page
                             // The close-dialog command runs before the message window is shown
                             // modally.
                             DialogHost.CloseDialogCommand.Execute(null, null);
-                            MessageWindow FuncMemory = new MessageWindow("エラー", "有効な音声出力がありません。");
-                            FuncMemory.Owner = _MainVM.MainOwner;
-                            FuncMemory.ShowDialog();
+                            MessageWindow msgWindow = new MessageWindow("エラー", "有効な音声出力がありません。");
+                            msgWindow.Owner = _MainVM.MainOwner;
+                            msgWindow.ShowDialog();
                         }
                         // With del, this -1 makes the delete handlers leave the target slot
                         // untouched.
@@ -1131,9 +1131,9 @@ namespace DTDR_Next.view.page
                             {
                                 DialogHost.CloseDialogCommand.Execute(null, null);
 
-                                MessageWindow FuncMemory = new MessageWindow("エラー", "有効な音源選択がありません。");
-                                FuncMemory.Owner = _MainVM.MainOwner;
-                                FuncMemory.ShowDialog();
+                                MessageWindow msgWindow = new MessageWindow("エラー", "有効な音源選択がありません。");
+                                msgWindow.Owner = _MainVM.MainOwner;
+                                msgWindow.ShowDialog();
                             }
                             return -1;
 
@@ -1147,9 +1147,9 @@ namespace DTDR_Next.view.page
             // otherwise the save is refused.
             if (CharacterCode.CheckMojiCode(tempFunc.Name) == false)
             {
-                MessageWindow FuncMemory = new MessageWindow("エラー", "機能ボタン名に使用できない文字が含まれています。");
-                FuncMemory.Owner = _MainVM.MainOwner;
-                FuncMemory.ShowDialog();
+                MessageWindow msgWindow = new MessageWindow("エラー", "機能ボタン名に使用できない文字が含まれています。");
+                msgWindow.Owner = _MainVM.MainOwner;
+                msgWindow.ShowDialog();
                 if (del)
                 {
                     return -1;
@@ -1716,32 +1716,32 @@ namespace DTDR_Next.view.page
             // gray on black.
             if (cnt == 1)
             {
-                SolidColorBrush solidColorBrushBlue = new SolidColorBrush(Colors.Orange);
-                SolidColorBrush solidColorBrushWhite = new SolidColorBrush(Colors.Black);
+                SolidColorBrush backgroundBrush = new SolidColorBrush(Colors.Orange);
+                SolidColorBrush foregroundBrush = new SolidColorBrush(Colors.Black);
                 if (buttonTest != null)
                 {
-                    buttonTest.Background = solidColorBrushBlue;
-                    buttonTest.Foreground = solidColorBrushWhite;
+                    buttonTest.Background = backgroundBrush;
+                    buttonTest.Foreground = foregroundBrush;
                 }
             }
             else if (cnt == 2)
             {
-                SolidColorBrush solidColorBrushBlue = new SolidColorBrush(Colors.Red);
-                SolidColorBrush solidColorBrushWhite = new SolidColorBrush(Colors.White);
+                SolidColorBrush backgroundBrush = new SolidColorBrush(Colors.Red);
+                SolidColorBrush foregroundBrush = new SolidColorBrush(Colors.White);
                 if (buttonTest != null)
                 {
-                    buttonTest.Background = solidColorBrushBlue;
-                    buttonTest.Foreground = solidColorBrushWhite;
+                    buttonTest.Background = backgroundBrush;
+                    buttonTest.Foreground = foregroundBrush;
                 }
             }
             else
             {
-                SolidColorBrush solidColorBrushBlue = new SolidColorBrush(Colors.LightGray);
-                SolidColorBrush solidColorBrushWhite = new SolidColorBrush(Colors.Black);
+                SolidColorBrush backgroundBrush = new SolidColorBrush(Colors.LightGray);
+                SolidColorBrush foregroundBrush = new SolidColorBrush(Colors.Black);
                 if (buttonTest != null)
                 {
-                    buttonTest.Background = solidColorBrushBlue;
-                    buttonTest.Foreground = solidColorBrushWhite;
+                    buttonTest.Background = backgroundBrush;
+                    buttonTest.Foreground = foregroundBrush;
                 }
             }
         }

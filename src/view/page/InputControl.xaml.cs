@@ -1718,8 +1718,8 @@ namespace DTDR_Next.view.page
             var item = inputGrid.Items[index] as FunctionData;
             if (item != null)
             {
-                var radio = VisualTreeHelper.GetChild(inputGrid.Columns[i].GetCellContent(item), 0) as Button;
-                if (radio != null)
+                var btn = VisualTreeHelper.GetChild(inputGrid.Columns[i].GetCellContent(item), 0) as Button;
+                if (btn != null)
                 {
                     // Each click steps the state. Playback types cycle through off, lit and
                     // blinking (0, 1, 2). Other types only switch between off and lit.
@@ -1861,7 +1861,7 @@ namespace DTDR_Next.view.page
                             item.OutputTerminal28 = btnCnt[CtrlLn, btnLn];
                         }
                     }
-                    SetOutputBtnThreeState(radio, btnCnt[CtrlLn, btnLn]);
+                    SetOutputBtnThreeState(btn, btnCnt[CtrlLn, btnLn]);
                 }
             }
         }
@@ -1965,10 +1965,10 @@ namespace DTDR_Next.view.page
                                 // runs for them.
                                 if (vel != null)
                                 {
-                                    var radio = VisualTreeHelper.GetChild(vel, 0) as Button;
-                                    if (radio != null)
+                                    var btn = VisualTreeHelper.GetChild(vel, 0) as Button;
+                                    if (btn != null)
                                     {
-                                        SetOutputBtnThreeState(radio, btnCnt[CtrlLn, btnLn]);
+                                        SetOutputBtnThreeState(btn, btnCnt[CtrlLn, btnLn]);
                                     }
                                 }
                             }

@@ -2679,10 +2679,10 @@ namespace DTDR_Next.view.page
                         ((TextBox)sender).Text = "0";
                     }
                 }
-                catch (Exception ok)
+                catch (Exception ex)
                 {
-                    _MainVM.JkpiLog.OutputLog(JKPILOG.LogLevel.ERROR, ok.Message);
-                    _MainVM.JkpiLog.OutputLog(JKPILOG.LogLevel.STACKTRACE, ok.StackTrace);
+                    _MainVM.JkpiLog.OutputLog(JKPILOG.LogLevel.ERROR, ex.Message);
+                    _MainVM.JkpiLog.OutputLog(JKPILOG.LogLevel.STACKTRACE, ex.StackTrace);
                 }
             }
         }
@@ -2713,10 +2713,10 @@ namespace DTDR_Next.view.page
                         ((TextBox)sender).Text = "0";
                     }
                 }
-                catch (Exception ok)
+                catch (Exception ex)
                 {
-                    _MainVM.JkpiLog.OutputLog(JKPILOG.LogLevel.ERROR, ok.Message);
-                    _MainVM.JkpiLog.OutputLog(JKPILOG.LogLevel.STACKTRACE, ok.StackTrace);
+                    _MainVM.JkpiLog.OutputLog(JKPILOG.LogLevel.ERROR, ex.Message);
+                    _MainVM.JkpiLog.OutputLog(JKPILOG.LogLevel.STACKTRACE, ex.StackTrace);
                 }
             }
         }

@@ -415,11 +415,11 @@ namespace DTDR_Next.view.page {
             private int _Id;
             private string _PtnName;
 
-            public WeekDate(int a, string b) {
-                this.Id = a;
+            public WeekDate(int id, string ptnName) {
+                this.Id = id;
                 // Writes the field directly, so the name raises no change notification during
                 // construction.
-                _PtnName = b;
+                _PtnName = ptnName;
             }
             public int Id {
                 get => _Id;

@@ -84,8 +84,8 @@ namespace DTDR_Next.view.page
                 // SelectDay_Checked and SelectWeek_Checked.
                 calenderControl.SetSelectType(1);
                 // SelectNum lists days 1 to 31, so index 0 to 30 is passed on as 1 to 31.
-                int _month = SelectNum.SelectedIndex;
-                calenderControl.SetMonth(_month + 1);
+                int _day = SelectNum.SelectedIndex;
+                calenderControl.SetMonth(_day + 1);
             }
             else
             {
@@ -833,8 +833,8 @@ namespace DTDR_Next.view.page
 
             // 月で選択
             calenderControl.SetSelectType(1);
-            int _month = SelectNum.SelectedIndex;
-            calenderControl.SetMonth(_month + 1);
+            int _day = SelectNum.SelectedIndex;
+            calenderControl.SetMonth(_day + 1);
 
             // スクロール位置
             calenderControl.SetScrollPosi(_scroll);
@@ -863,8 +863,8 @@ namespace DTDR_Next.view.page
                 double _scroll = calenderControl.GetScrollPosi();
                 double _scroll_h = calenderControl.GetScrollPosiHori();
 
-                int _month = SelectNum.SelectedIndex;
-                calenderControl.SetMonth(_month + 1);
+                int _day = SelectNum.SelectedIndex;
+                calenderControl.SetMonth(_day + 1);
 
                 // スクロール位置記憶
                 calenderControl.SetScrollPosi(_scroll);
@@ -947,7 +947,7 @@ namespace DTDR_Next.view.page
                 // 期間指定か
                 if (true == SelectDay.IsChecked)
                 {
-                    int _month = SelectNum.SelectedIndex;
+                    int _day = SelectNum.SelectedIndex;
 
                     for (int i = 0; i < 12; i++)
                     {
@@ -958,7 +958,7 @@ namespace DTDR_Next.view.page
                             // catch below logs it and moves to the next month. Day 31 lands in 7
                             // months (Jan, Mar, May, Jul, Aug, Oct, Dec), and day 29 skips
                             // February outside leap years.
-                            DateTime _time = new DateTime(_year, i + 1, _month + 1);
+                            DateTime _time = new DateTime(_year, i + 1, _day + 1);
                             // 休日除く
                             if (true == CheckHoliday.IsChecked &&
                                 1 == _MainVM.CheckHolidayExist(_time))
