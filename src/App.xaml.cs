@@ -215,7 +215,7 @@ namespace DTDR_Next
                             foreach (XElement log in logconfig)
                             {
                                 // レベル
-                                var level = log.Element("Level")?.Value as string;
+                                var level = log.Element("Level")?.Value;
                                 // An unknown or missing value keeps the level already set,
                                 // Information by default.
                                 if (level == "Trace")
@@ -248,7 +248,7 @@ namespace DTDR_Next
                                 }
 
                                 // ファイル種別
-                                var typename = log.Element("FileType")?.Value as string;
+                                var typename = log.Element("FileType")?.Value;
                                 if (typename == "Log")
                                 {
                                     _JkpiLog.Filetype = JKPILOG.JkFileType.Log;
@@ -259,7 +259,7 @@ namespace DTDR_Next
                                 }
 
                                 // 保存日数
-                                var day = log.Element("KeepDay")?.Value as string;
+                                var day = log.Element("KeepDay")?.Value;
                                 if (day != null)
                                 {
                                     // A non-numeric value throws here. The catch then skips
@@ -269,7 +269,7 @@ namespace DTDR_Next
                                 }
 
                                 // 区切り文字
-                                var sep = log.Element("Separate")?.Value as string;
+                                var sep = log.Element("Separate")?.Value;
                                 if (sep == "Comma")
                                 {
                                     _JkpiLog.Separation = JKPILOG.JkSeparationType.Comma;

@@ -841,7 +841,7 @@ namespace DTDR_Next.vm
         public int LoadPlaylist()
         {
             int[] rewriteFlag = new int[999];
-            for (int i = 0; i < (int)999; i++)
+            for (int i = 0; i < 999; i++)
             {
                 rewriteFlag[i] = 0;
             }
@@ -949,7 +949,7 @@ namespace DTDR_Next.vm
             // Adds an empty pattern for every id not seen, after the loaded ones, so each list
             // ends with 999 entries. Flags are reset to 0 here so the BGM pass can reuse the
             // array.
-            for (int i = 0; i < (int)999; i++)
+            for (int i = 0; i < 999; i++)
             {
                 if (rewriteFlag[i] == 0)
                 {
@@ -1043,7 +1043,7 @@ namespace DTDR_Next.vm
                     }
                 }
             }
-            for (int i = 0; i < (int)999; i++)
+            for (int i = 0; i < 999; i++)
             {
                 if (rewriteFlag[i] == 0)
                 {

@@ -186,18 +186,18 @@ namespace DTDR_Next.view.page
 
             // The view model calls back into this view through these delegates. Being a singleton,
             // it keeps only the most recently constructed control's delegates.
-            _UnitVM.ViewsideActionLogList = (Action)this.DispUsrList;
-            _UnitVM.ViewsideActionUserLog = (Action)this.DispUsrLog;
+            _UnitVM.ViewsideActionLogList = this.DispUsrList;
+            _UnitVM.ViewsideActionUserLog = this.DispUsrLog;
 
-            _UnitVM.ViewSideActionPass = (Action)this.GetPasscode;
-            _UnitVM.ViewSideFunc1Style = (Action)this.SetFuncKey1Style;
-            _UnitVM.ViewSideFunc2Style = (Action)this.SetFuncKey2Style;
-            _UnitVM.ViewSideFunc3Style = (Action)this.SetFuncKey3Style;
-            _UnitVM.ViewSideFunc4Style = (Action)this.SetFuncKey4Style;
-            _UnitVM.ViewSideFunc5Style = (Action)this.SetFuncKey5Style;
-            _UnitVM.ViewSideFunc6Style = (Action)this.SetFuncKey6Style;
-            _UnitVM.ViewSideFunc7Style = (Action)this.SetFuncKey7Style;
-            _UnitVM.ViewSideFunc8Style = (Action)this.SetFuncKey8Style;
+            _UnitVM.ViewSideActionPass = this.GetPasscode;
+            _UnitVM.ViewSideFunc1Style = this.SetFuncKey1Style;
+            _UnitVM.ViewSideFunc2Style = this.SetFuncKey2Style;
+            _UnitVM.ViewSideFunc3Style = this.SetFuncKey3Style;
+            _UnitVM.ViewSideFunc4Style = this.SetFuncKey4Style;
+            _UnitVM.ViewSideFunc5Style = this.SetFuncKey5Style;
+            _UnitVM.ViewSideFunc6Style = this.SetFuncKey6Style;
+            _UnitVM.ViewSideFunc7Style = this.SetFuncKey7Style;
+            _UnitVM.ViewSideFunc8Style = this.SetFuncKey8Style;
 
             _UnitVM.AudioType = 0;
             // comClient is still null here, so TabCtrlPlay starts with no context. SetDatacontext
@@ -320,9 +320,9 @@ namespace DTDR_Next.view.page
                     ListItemMoveDown();
                 }
             };
-            _UnitVM.ViewSideActionEnable = (Action)this.restoreEnable;
-            _UnitVM.ViewSideActionDisconnect = (Action)this.DispDisconnect;
-            _UnitVM.ViewSidePlayType = (Action)this.SelectPlayFilePlaylist;
+            _UnitVM.ViewSideActionEnable = this.restoreEnable;
+            _UnitVM.ViewSideActionDisconnect = this.DispDisconnect;
+            _UnitVM.ViewSidePlayType = this.SelectPlayFilePlaylist;
         }
 
 

@@ -56,8 +56,8 @@ namespace DTDR_Next.view.page
         private void SaveEndSyncBtn_Click(object sender, RoutedEventArgs e)
         {
             // The model's time changes only here, from the roll's current minute and second.
-            _SettingVM.UnitModel.AfterMin = (int)this.EndSync.GetMinute();
-            _SettingVM.UnitModel.AfterSec = (int)this.EndSync.GetSecond();
+            _SettingVM.UnitModel.AfterMin = this.EndSync.GetMinute();
+            _SettingVM.UnitModel.AfterSec = this.EndSync.GetSecond();
         }
         private void ChangeCtrlPrio()
         {   
