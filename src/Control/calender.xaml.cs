@@ -1399,8 +1399,7 @@ namespace DTDR_Next.Control
                         Day_holiday.SetValue(Grid.ColumnProperty, _columnNumber);
                         Day_holiday.SetValue(Grid.RowProperty, _rowNumber);
 
-                        int i_2 = this.GetDayNum(Date_Time);
-                        HoliLabel[i_2] = Day_holiday;
+                        HoliLabel[this.GetDayNum(Date_Time)] = Day_holiday;
 
                     }
                 }
