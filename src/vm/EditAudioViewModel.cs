@@ -1194,7 +1194,7 @@ namespace DTDR_Next.vm
             //音声試聴中の場合は、エラー
             if ((woe != null) && (woe.PlaybackState == PlaybackState.Playing))
             {
-                MessageWindow msg = new MessageWindow("警告", "試聴中です。", 0);
+                MessageWindow msg = new MessageWindow("警告", "試聴中です。", (int)MESSAGE_BOX_TYPE.OK);
                 msg.Owner = _MainVM.MainOwner;
                 msg.ShowDialog();
 

@@ -416,7 +416,7 @@ namespace DTDR_Next.vm
                     _CtrlInputList[i].OutputTerminal25 == 0 && _CtrlInputList[i].OutputTerminal26 == 0 &&
                     _CtrlInputList[i].OutputTerminal27 == 0 && _CtrlInputList[i].OutputTerminal28 == 0)
                 {
-                    msgWindow = new MessageWindow("警告", "制御出力で有効な出力が存在しません。", 0);
+                    msgWindow = new MessageWindow("警告", "制御出力で有効な出力が存在しません。", (int)MESSAGE_BOX_TYPE.OK);
                     // Setting the main window as owner keeps the warning tied to it. ShowDialog
                     // then blocks until the user closes the warning, before false is returned.
                     msgWindow.Owner = MainOwner;
@@ -431,7 +431,7 @@ namespace DTDR_Next.vm
                          (!_CtrlInputList[i].OutputAudio1ch &&
                          !_CtrlInputList[i].OutputAudio2ch))
                 {
-                    msgWindow = new MessageWindow("警告", "チャイム、アナウンス、またはBGMで\n有効な音声出力が存在しません。", 0);
+                    msgWindow = new MessageWindow("警告", "チャイム、アナウンス、またはBGMで\n有効な音声出力が存在しません。", (int)MESSAGE_BOX_TYPE.OK);
                     msgWindow.Owner = MainOwner;
                     msgWindow.ShowDialog();
                     return false;

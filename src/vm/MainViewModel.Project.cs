@@ -258,14 +258,14 @@ namespace DTDR_Next.vm
                         }
                         else
                         {
-                            MessageWindow modalWindow = new MessageWindow("エラー", "同名フォルダが既に存在しています。", 0);
+                            MessageWindow modalWindow = new MessageWindow("エラー", "同名フォルダが既に存在しています。", (int)MESSAGE_BOX_TYPE.OK);
                             modalWindow.Owner = MainOwner;
                             modalWindow.ShowDialog();
                         }
                     }
                     else
                     {
-                        MessageWindow modalWindow = new MessageWindow("エラー", "同名ファイルが既に存在しています。", 0);
+                        MessageWindow modalWindow = new MessageWindow("エラー", "同名ファイルが既に存在しています。", (int)MESSAGE_BOX_TYPE.OK);
                         modalWindow.Owner = MainOwner;
                         modalWindow.ShowDialog();
                     }
@@ -372,7 +372,7 @@ namespace DTDR_Next.vm
                             }
                             else
                             {
-                                MessageWindow modalWindow = new MessageWindow("エラー", "同名フォルダが既に存在しています。", 0);
+                                MessageWindow modalWindow = new MessageWindow("エラー", "同名フォルダが既に存在しています。", (int)MESSAGE_BOX_TYPE.OK);
                                 modalWindow.Owner = MainOwner;
                                 modalWindow.ShowDialog();
                                 ProjectFolder = projectForderBk;
@@ -380,7 +380,7 @@ namespace DTDR_Next.vm
                         }
                         else
                         {
-                            MessageWindow modalWindow = new MessageWindow("エラー", "同名ファイルが既に存在しています。", 0);
+                            MessageWindow modalWindow = new MessageWindow("エラー", "同名ファイルが既に存在しています。", (int)MESSAGE_BOX_TYPE.OK);
                             modalWindow.Owner = MainOwner;
                             modalWindow.ShowDialog();
                             ProjectFolder = projectForderBk;
@@ -388,7 +388,7 @@ namespace DTDR_Next.vm
                     }
                     else
                     {
-                        MessageWindow modalWindow = new MessageWindow("エラー", "プロジェクト名が入力されていません。", 0);
+                        MessageWindow modalWindow = new MessageWindow("エラー", "プロジェクト名が入力されていません。", (int)MESSAGE_BOX_TYPE.OK);
                         modalWindow.Owner = MainOwner;
                         modalWindow.ShowDialog();
                         ProjectFolder = projectForderBk;

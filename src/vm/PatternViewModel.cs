@@ -619,7 +619,7 @@ namespace DTDR_Next.vm
             if (_MainVM.GetPattern(patNum).CheckEndTime(output) != 0)
             {
                 //エラー
-                MessageWindow WK1 = new MessageWindow("エラー", "終了時刻は、開始時刻より後ろに設定してください。", 0);
+                MessageWindow WK1 = new MessageWindow("エラー", "終了時刻は、開始時刻より後ろに設定してください。", (int)MESSAGE_BOX_TYPE.OK);
                 // The dialog is modal and owned by the main window. The caller is blocked until
                 // the operator closes it, and only then gets false.
                 WK1.Owner = _MainVM.MainOwner;
@@ -635,7 +635,7 @@ namespace DTDR_Next.vm
                 if (check == 1)
                 {
                     //エラー
-                    MessageWindow WK1 = new MessageWindow("エラー", "有効な音声出力がないステップがあります。", 0);
+                    MessageWindow WK1 = new MessageWindow("エラー", "有効な音声出力がないステップがあります。", (int)MESSAGE_BOX_TYPE.OK);
                     WK1.Owner = _MainVM.MainOwner;
                     WK1.ShowDialog();
                     return false;
@@ -643,7 +643,7 @@ namespace DTDR_Next.vm
                 else if (check == 2)
                 {
                     //エラー
-                    MessageWindow WK1 = new MessageWindow("エラー", "有効な制御出力がないステップがあります。", 0);
+                    MessageWindow WK1 = new MessageWindow("エラー", "有効な制御出力がないステップがあります。", (int)MESSAGE_BOX_TYPE.OK);
                     WK1.Owner = _MainVM.MainOwner;
                     WK1.ShowDialog();
                     return false;
@@ -651,7 +651,7 @@ namespace DTDR_Next.vm
                 else if (check == 3)
                 {
                     //エラー
-                    MessageWindow WK1 = new MessageWindow("エラー", "有効な音源選択がないステップがあります。", 0);
+                    MessageWindow WK1 = new MessageWindow("エラー", "有効な音源選択がないステップがあります。", (int)MESSAGE_BOX_TYPE.OK);
                     WK1.Owner = _MainVM.MainOwner;
                     WK1.ShowDialog();
                     return false;

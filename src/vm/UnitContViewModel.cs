@@ -595,7 +595,7 @@ namespace DTDR_Next.vm
 
         private void ShowMessage(string title, string msg)
         {
-            MessageWindow window = new MessageWindow(title, msg, 0);
+            MessageWindow window = new MessageWindow(title, msg, (int)MESSAGE_BOX_TYPE.OK);
             window.Owner = MainViewModel.Instance.MainOwner;
             window.ShowDialog();
         }

@@ -36,7 +36,7 @@ namespace DTDR_Next.view.page
 
                 // メッセージ表示
                 string mes = TBName.Text + "プロジェクトに保存し、切り替えました。";
-                var msgWindow = new MessageWindow("確認", mes, 0);
+                var msgWindow = new MessageWindow("確認", mes, (int)MESSAGE_BOX_TYPE.OK);
                 msgWindow.Owner = MainViewModel.Instance.MainOwner;
 
                 msgWindow.ShowDialog();
@@ -54,7 +54,7 @@ namespace DTDR_Next.view.page
                 }
 
                 // メッセージ表示
-                var msgWindow = new MessageWindow("エラー", mes, 0);
+                var msgWindow = new MessageWindow("エラー", mes, (int)MESSAGE_BOX_TYPE.OK);
                 msgWindow.Owner = MainViewModel.Instance.MainOwner;
 
                 msgWindow.ShowDialog();

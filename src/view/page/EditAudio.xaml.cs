@@ -203,7 +203,7 @@ namespace DTDR_Next.view.page
             if (edit != -1)
             {
                 // 確認画面の表示
-                MessageWindow ans = new MessageWindow("確認", "保存せずに閉じます。\nよろしいですか？", 1);
+                MessageWindow ans = new MessageWindow("確認", "保存せずに閉じます。\nよろしいですか？", (int)MESSAGE_BOX_TYPE.YES_NO);
                 ans.Owner = _MainVM.MainOwner;
 
                 ans.ShowDialog();
@@ -235,7 +235,7 @@ namespace DTDR_Next.view.page
             // JAVファイルは加工できないのでメッセージ
             if (_EditVM.JavFileFlg == true)
             {
-                var resultMsg = new MessageWindow("エラー", "JAVファイルは加工できません。", 0);
+                var resultMsg = new MessageWindow("エラー", "JAVファイルは加工できません。", (int)MESSAGE_BOX_TYPE.OK);
                 resultMsg.Owner = _MainVM.MainOwner;
 
                 resultMsg.ShowDialog();
@@ -316,7 +316,7 @@ namespace DTDR_Next.view.page
                         this.AlreadyDisp = true;
 
                         // エラー表示
-                        var resultMsg = new MessageWindow("エラー", "このファイルは登録できません。", 0);
+                        var resultMsg = new MessageWindow("エラー", "このファイルは登録できません。", (int)MESSAGE_BOX_TYPE.OK);
                         resultMsg.Owner = _MainVM.MainOwner;
 
                         resultMsg.ShowDialog();

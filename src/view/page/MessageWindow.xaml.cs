@@ -44,12 +44,12 @@ namespace DTDR_Next.view.page
             WindowTitle = title;
             DisplayMessage = msg;
 
-            if(msgType == 0)
+            if(msgType == (int)MESSAGE_BOX_TYPE.OK)
             {
                 OkBtn.Content = "OK";
                 CancelBtn.Visibility = Visibility.Collapsed;
             }
-            else if (msgType == 1)
+            else if (msgType == (int)MESSAGE_BOX_TYPE.YES_NO)
             {
                 OkBtn.Content = "はい";
             }
@@ -130,13 +130,13 @@ namespace DTDR_Next.view.page
         {
             Result = true;
             //保存する
-            SaveResult = 1;
+            SaveResult = (int)SELECT_SAVE_RESULT.RESULT_SAVE;
             this.Close();
         }
         private void CancelBtn_Click(object sender, RoutedEventArgs e)
         {
             //キャンセル
-            SaveResult = 0;
+            SaveResult = (int)SELECT_SAVE_RESULT.RESULT_CANCEL;
             Result = false;
             ResultNoSave = true;
             this.Close();
@@ -145,13 +145,13 @@ namespace DTDR_Next.view.page
         private void NoSaveBtn_Click(object sender, RoutedEventArgs e)
         {
             //保存しない
-            SaveResult = 2;
+            SaveResult = (int)SELECT_SAVE_RESULT.RESULT_NO_SAVE;
             this.Close();
         }
         private void CloseBtn_Click(object sender, RoutedEventArgs e)
         {
             //キャンセル
-            SaveResult = 0;
+            SaveResult = (int)SELECT_SAVE_RESULT.RESULT_CANCEL;
             Result = false;
             this.Close();
         }

@@ -22,7 +22,7 @@ namespace DTDR_Next.view.page
             // try.
             if (!utl.CharacterCode.NameAllow(TBName.Text))
             {
-                MessageWindow msg = new MessageWindow("エラー", "プロジェクト名には次の文字は使えません。\n" + "\\ / : * ? \" < > |", 0);
+                MessageWindow msg = new MessageWindow("エラー", "プロジェクト名には次の文字は使えません。\n" + "\\ / : * ? \" < > |", (int)MESSAGE_BOX_TYPE.OK);
                 msg.Owner = MainViewModel.Instance.MainOwner;
                 msg.ShowDialog();
 

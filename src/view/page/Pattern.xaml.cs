@@ -514,7 +514,7 @@ namespace DTDR_Next.view.page
                 }
                 else
                 {
-                    var mWindow = new MessageWindow("確認", "変更するとステップを削除しますが、よろしいですか？", 1);
+                    var mWindow = new MessageWindow("確認", "変更するとステップを削除しますが、よろしいですか？", (int)MESSAGE_BOX_TYPE.YES_NO);
                     mWindow.Owner = _MainVM.MainOwner;
                     mWindow.SetPosition(100, 0);
                     mWindow.ShowDialog();

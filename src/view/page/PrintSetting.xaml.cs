@@ -125,7 +125,7 @@ namespace DTDR_Next.view.page
 
         private void ShowMessage(string title, string msg)
         {
-            var msgWindow = new MessageWindow(title, msg, 0);
+            var msgWindow = new MessageWindow(title, msg, (int)MESSAGE_BOX_TYPE.OK);
             msgWindow.Owner = this;
             msgWindow.ShowDialog();
         }

@@ -770,7 +770,7 @@ namespace DTDR_Next.view.page
                                                 // error.
                                                 if (tmpComClient.UpdateProgress == "100")
                                                 {
-                                                    MessageWindow window = new MessageWindow("情報", "ファームウェア更新が完了しました。", 0);
+                                                    MessageWindow window = new MessageWindow("情報", "ファームウェア更新が完了しました。", (int)MESSAGE_BOX_TYPE.OK);
                                                     window.Owner = _MainVM.MainOwner;
                                                     window.ShowDialog();
 
@@ -794,7 +794,7 @@ namespace DTDR_Next.view.page
                                                     if (item.Status != 0)
                                                         item.Status = 1;//ステータス（選択）
 
-                                                    MessageWindow window = new MessageWindow("エラー", "ファームウェア更新が失敗しました。", 0);
+                                                    MessageWindow window = new MessageWindow("エラー", "ファームウェア更新が失敗しました。", (int)MESSAGE_BOX_TYPE.OK);
                                                     window.Owner = _MainVM.MainOwner;
                                                     window.ShowDialog();
                                                 }
@@ -805,7 +805,7 @@ namespace DTDR_Next.view.page
                                                 if (item.Status != 0)
                                                     item.Status = 1;//ステータス（選択）
 
-                                                MessageWindow window = new MessageWindow("エラー", "ファームウェア更新が失敗しました。", 0);
+                                                MessageWindow window = new MessageWindow("エラー", "ファームウェア更新が失敗しました。", (int)MESSAGE_BOX_TYPE.OK);
                                                 window.Owner = _MainVM.MainOwner;
                                                 window.ShowDialog();
                                             }
@@ -816,7 +816,7 @@ namespace DTDR_Next.view.page
                                             if (item.Status != 0)
                                                 item.Status = 1;//ステータス（選択）
 
-                                            MessageWindow window = new MessageWindow("エラー", "ファームウェア更新が失敗しました。", 0);
+                                            MessageWindow window = new MessageWindow("エラー", "ファームウェア更新が失敗しました。", (int)MESSAGE_BOX_TYPE.OK);
                                             window.Owner = _MainVM.MainOwner;
                                             window.ShowDialog();
                                         }
@@ -827,7 +827,7 @@ namespace DTDR_Next.view.page
                                         if (item.Status != 0)
                                             item.Status = 1;//ステータス（選択）
 
-                                        MessageWindow window = new MessageWindow("エラー", "ファイル送信に失敗しました。", 0);
+                                        MessageWindow window = new MessageWindow("エラー", "ファイル送信に失敗しました。", (int)MESSAGE_BOX_TYPE.OK);
                                         window.Owner = _MainVM.MainOwner;
                                         window.ShowDialog();
                                     }
@@ -835,7 +835,7 @@ namespace DTDR_Next.view.page
                                 }
                                 else
                                 {
-                                    MessageWindow window = new MessageWindow("エラー", "ファイル送信に失敗しました。", 0);
+                                    MessageWindow window = new MessageWindow("エラー", "ファイル送信に失敗しました。", (int)MESSAGE_BOX_TYPE.OK);
                                     window.Owner = _MainVM.MainOwner;
                                     window.ShowDialog();
                                     break;
@@ -911,7 +911,7 @@ namespace DTDR_Next.view.page
 
                         if (errFlg == true)
                         {
-                            MessageWindow window = new MessageWindow("エラー", "更新に失敗した機器があります。", 0);
+                            MessageWindow window = new MessageWindow("エラー", "更新に失敗した機器があります。", (int)MESSAGE_BOX_TYPE.OK);
                             window.Owner = _MainVM.MainOwner;
                             window.ShowDialog();
                         }
@@ -1529,7 +1529,7 @@ namespace DTDR_Next.view.page
             }
             else
             {
-                MessageWindow window = new MessageWindow("エラー", "登録台数最大", 0);
+                MessageWindow window = new MessageWindow("エラー", "登録台数最大", (int)MESSAGE_BOX_TYPE.OK);
                 window.Owner = MainViewModel.Instance.MainOwner;
                 window.ShowDialog();
             }
@@ -1817,7 +1817,7 @@ namespace DTDR_Next.view.page
                     }
                     if (msgFlg)
                     {
-                        MessageWindow window = new MessageWindow("エラー", "範囲外の値が入力されました。", 0);
+                        MessageWindow window = new MessageWindow("エラー", "範囲外の値が入力されました。", (int)MESSAGE_BOX_TYPE.OK);
                         window.Owner = _MainVM.MainOwner;
                         window.ShowDialog();
                     }
@@ -1874,7 +1874,7 @@ namespace DTDR_Next.view.page
                     }
                     if (msgFlg)
                     {
-                        MessageWindow window = new MessageWindow("エラー", "範囲外の値が入力されました。", 0);
+                        MessageWindow window = new MessageWindow("エラー", "範囲外の値が入力されました。", (int)MESSAGE_BOX_TYPE.OK);
                         window.Owner = _MainVM.MainOwner;
                         window.ShowDialog();
                     }
@@ -1898,7 +1898,7 @@ namespace DTDR_Next.view.page
                     if (255 < Addr3)
                     {
                         TBAddr3.Text = "255";
-                        MessageWindow window = new MessageWindow("エラー", "範囲外の値が入力されました。", 0);
+                        MessageWindow window = new MessageWindow("エラー", "範囲外の値が入力されました。", (int)MESSAGE_BOX_TYPE.OK);
                         window.Owner = _MainVM.MainOwner;
                         window.ShowDialog();
                     }
@@ -1931,7 +1931,7 @@ namespace DTDR_Next.view.page
                     {
                         TBAddr4.Text = "255";
 
-                        MessageWindow window = new MessageWindow("エラー", "範囲外の値が入力されました。", 0);
+                        MessageWindow window = new MessageWindow("エラー", "範囲外の値が入力されました。", (int)MESSAGE_BOX_TYPE.OK);
                         window.Owner = _MainVM.MainOwner;
                         window.ShowDialog();
                     }

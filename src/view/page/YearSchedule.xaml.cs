@@ -1180,7 +1180,7 @@ namespace DTDR_Next.view.page
                                     // once per duplicate row. Only a Yes answer overwrites the
                                     // stored name.
                                     MessageWindow _MessageWindow = new MessageWindow
-                                        ("エラー", _ov, 0);
+                                        ("エラー", _ov, (int)MESSAGE_BOX_TYPE.OK);
                                     _MessageWindow.Owner = _MainVM.MainOwner;
                                     _MessageWindow.ShowDialog();
 
