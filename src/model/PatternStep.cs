@@ -194,7 +194,7 @@ namespace DTDR_Next.model
                 NotifyPropertyChanged();
                 // Type 3 always ends by time and turns ItemEnableSound off. Every other type ends
                 // by repeat count with ItemEnableSound on.
-                if (value == 3)
+                if (value == (int)PatternStepType.CTRLOUT)
                 {
                     EndType = "time";
                     ItemEnableSound = false;
@@ -208,7 +208,7 @@ namespace DTDR_Next.model
                 // cleared, playlist use goes back to 0 and PlayNo to 1.
                 FileLength = "";
                 TmpPlayName = "";
-                UsePlayList = 0;
+                UsePlayList = (int)UsePlayListType.USE_FILE;
                 PlayNo = 1;
                 MainViewModel.Instance.ChangePtnFlg = true;
             }
@@ -948,7 +948,7 @@ namespace DTDR_Next.model
             _StepNo = no;
             // Repeats the type 3 rule of the StepType setter, because _StepType is written to its
             // field below and bypasses that setter.
-            if (type == 3)
+            if (type == (int)PatternStepType.CTRLOUT)
             {
                 EndType = "time";
                 ItemEnableSound = false;
@@ -971,7 +971,7 @@ namespace DTDR_Next.model
             PlayTime = 1;
 
             Volume = 8;
-            Shuffle = 0;
+            Shuffle = (int)ShuffleType.NORMAL;
             // Only the exact string "2" selects two outputs. Any other value, null included, gives
             // "1".
             if (multioutput == "2")
@@ -989,7 +989,7 @@ namespace DTDR_Next.model
             // Written to fields so the StepType setter's resets do not run. Those resets would set
             // PlayNo to 1, reset UsePlayList and clear the names, overwriting the defaults above.
             _StepType = type;
-            _UsePlayList = 0;
+            _UsePlayList = (int)UsePlayListType.USE_FILE;
             Preset = 1;
             this.FileLength = "";
             // Needs _PatternVM, which is assigned at the top of this method.

@@ -571,7 +571,7 @@ namespace DTDR_Next.vm
                     foreach (PatternStep stepWK in pattern.StepList)
                     {
                         // Steps with StepType 3 get no name or length.
-                        if(stepWK.StepType != 3)
+                        if(stepWK.StepType != (int)PatternStepType.CTRLOUT)
                         {
                             // Only blank names are looked up, so a name that is already set is
                             // never refreshed here. A step whose file lookup failed stays blank
@@ -580,7 +580,7 @@ namespace DTDR_Next.vm
                             {
                                 // A UsePlayList value of 0 means a single file. Any other value
                                 // takes the name and total time from the playlist instead.
-                                if (stepWK.UsePlayList==0)
+                                if (stepWK.UsePlayList==(int)UsePlayListType.USE_FILE)
                                 {
                                     AudioFileList fileinfo = AudioFileViewModel.Instance.GetFileInfo(stepWK.StepType, stepWK.PlayNo, stepWK.Preset, stepWK.FileFolder, false);
                                     if (fileinfo != null)

@@ -466,28 +466,28 @@ namespace DTDR_Next.vm
                     // Only type 3 (control output) skips the audio name, interval and channel
                     // columns. Any other value except 2 is treated as chime/announcement, and only
                     // 0 is labelled chime.
-                    if (ps.StepType == 3)
+                    if (ps.StepType == (int)PatternStepType.CTRLOUT)
                         strType = "[制御出力]";
-                    else if (ps.StepType == 2)
+                    else if (ps.StepType == (int)PatternStepType.MAT_CH03)
                     {
-                        if (ps.UsePlayList == 0)
+                        if (ps.UsePlayList == (int)UsePlayListType.USE_FILE)
                             strType = "[BGM]";
                         else
                         {
                             strType = "[BGMプレイリスト]";
-                            if (ps.Shuffle == 1) strShuffle = "ON"; //ランダム再生         
+                            if (ps.Shuffle == (int)ShuffleType.RANDOM) strShuffle = "ON"; //ランダム再生         
                         }
                     }
                     else
                     {
-                        if (ps.UsePlayList == 1)
+                        if (ps.UsePlayList == (int)UsePlayListType.USE_LIST)
                         {
                             strType = "[プレイリスト]";
-                            if (ps.Shuffle == 1) strShuffle = "ON"; //ランダム再生         
+                            if (ps.Shuffle == (int)ShuffleType.RANDOM) strShuffle = "ON"; //ランダム再生         
                         }
                         else
                         {
-                            if (ps.StepType == 0)
+                            if (ps.StepType == (int)PatternStepType.MAT_CH01)
                                 strType = "[チャイム]";
                             else
                                 strType = "[アナウンス]";
@@ -495,9 +495,9 @@ namespace DTDR_Next.vm
                     }
 
 
-                    if (ps.StepType != 3)//制御出力でないとき
+                    if (ps.StepType != (int)PatternStepType.CTRLOUT)//制御出力でないとき
                     {
-                        if (ps.UsePlayList == 1)//プレイリスト設定の場合
+                        if (ps.UsePlayList == (int)UsePlayListType.USE_LIST)//プレイリスト設定の場合
                         {
                             strPlayName = MainViewModel.Instance.GetPLaylistName(ps.StepType, ps.PlayNo);
                         }
@@ -508,7 +508,7 @@ namespace DTDR_Next.vm
                         }
                     }
 
-                    if (ps.StepType != 3 )//制御出力でないとき
+                    if (ps.StepType != (int)PatternStepType.CTRLOUT)//制御出力でないとき
                     {
                         strInterval = ps.IntervalMin.ToString() + "分" + ps.IntervalSec.ToString() + "秒";
                         // The interval is hidden for a count-based step that plays once. A
@@ -517,7 +517,7 @@ namespace DTDR_Next.vm
                     }
 
 
-                    if (ps.StepType != 3 )//制御出力でないとき
+                    if (ps.StepType != (int)PatternStepType.CTRLOUT)//制御出力でないとき
                     {
                         if (ps.OutputAudio1ch) strCh1 = "1";
                         if (ps.OutputAudio2ch) strCh2 = "2";

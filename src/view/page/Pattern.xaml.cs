@@ -235,7 +235,7 @@ namespace DTDR_Next.view.page
 
                         // UsePlayList is already copied into the buffer. File_Checked and
                         // Playlist_Checked therefore see no change of kind and keep PlayNo.
-                        if (_EditStep.UsePlayList == 1)
+                        if (_EditStep.UsePlayList == (int)UsePlayListType.USE_LIST)
                         {
                             SelectPlaylistRBtn.IsChecked = true;
                         }
@@ -247,7 +247,7 @@ namespace DTDR_Next.view.page
                         // Type 3 is the control type (ComboBox order: chime, announcement, BGM,
                         // control). It edits times in the control panel instead of the file and
                         // playlist settings.
-                        if (_EditStep.StepType == 3)
+                        if (_EditStep.StepType == (int)PatternStepType.CTRLOUT)
                         {
                             EditFileGrid.Visibility = Visibility.Hidden;
                             EditCtrlGrid.Visibility = Visibility.Visible;
@@ -256,7 +256,7 @@ namespace DTDR_Next.view.page
                         {
                             EditFileGrid.Visibility = Visibility.Visible;
                             EditCtrlGrid.Visibility = Visibility.Hidden;
-                            if (_EditStep.UsePlayList == 0)
+                            if (_EditStep.UsePlayList == (int)UsePlayListType.USE_FILE)
                             {
                                 // Name and length come from the audio file list. When the file is
                                 // not found, both labels are blanked.
@@ -580,7 +580,7 @@ namespace DTDR_Next.view.page
             PatternStep tmp = StepListLeft.SelectedItem as PatternStep;
             if (tmp != null)
             {
-                if (tmp.UsePlayList == 0)
+                if (tmp.UsePlayList == (int)UsePlayListType.USE_FILE)
                 {
                     SelectAudio mSelectAudio = new SelectAudio(tmp.StepType, tmp.FileFolder, tmp.Preset, tmp.PlayNo, false, false);
                     mSelectAudio.Owner = _MainVM.MainOwner;
@@ -1511,7 +1511,7 @@ namespace DTDR_Next.view.page
                     step.StepType = last.StepType;
                     // A control step takes only its type from the previous step, and all its
                     // terminals are cleared; the loop stops here.
-                    if (step.StepType == 3)
+                    if (step.StepType == (int)PatternStepType.CTRLOUT)
                     {
                         ClearOutput(step);
                         break;
@@ -2552,7 +2552,7 @@ namespace DTDR_Next.view.page
             // the canvas is laid out (ActualHeight > 0), and only when a buffer exists.
             if (!LoadStep && 0 < StepEditCanvas.ActualHeight && null != _EditStep)
             {
-                if (0x03 == _EditStep.StepType)
+                if ((int)PatternStepType.CTRLOUT == _EditStep.StepType)
                 {
                     EditFileGrid.Visibility = Visibility.Hidden;
                     EditCtrlGrid.Visibility = Visibility.Visible;
@@ -2563,7 +2563,7 @@ namespace DTDR_Next.view.page
                     EditCtrlGrid.Visibility = Visibility.Hidden;
                     // Switching to an audio type resets the source to "no file", the end type to
                     // repeat count and shuffle to off. Source lookups depend on StepType.
-                    _EditStep.UsePlayList = 0;
+                    _EditStep.UsePlayList = (int)UsePlayListType.USE_FILE;
                     SelectFileRBtn.IsChecked = true;
                     // Checking StepEndType2 fires SetEndNumOfTimeBtn_Checked, which sets EndType
                     // to "repeat".
@@ -2571,12 +2571,12 @@ namespace DTDR_Next.view.page
                     _EditStep.PlayNo = 0;
                     PlayName = "";
                     PlayInfo = "";
-                    _EditStep.Shuffle = 0;
+                    _EditStep.Shuffle = (int)ShuffleType.NORMAL;
                 }
 
                 // Control steps and time-bounded steps cannot start at 23:59:59, so an end one
                 // second later still fits in the day.
-                if ((_EditStep.StepType == 3) || (_EditStep.EndType == "time"))
+                if ((_EditStep.StepType == (int)PatternStepType.CTRLOUT) || (_EditStep.EndType == "time"))
                 {
                     //23:59:59時間指定が出来ないように修正
                     if ((_EditStep.StepStartTime.Hour == 23) && (_EditStep.StepStartTime.Minute == 59) && (_EditStep.StepStartTime.Second == 59))
@@ -2596,9 +2596,9 @@ namespace DTDR_Next.view.page
             // button while a step loads therefore keeps its PlayNo.
             if (_EditStep != null)
             {
-                if (_EditStep.UsePlayList != 0)
+                if (_EditStep.UsePlayList != (int)UsePlayListType.USE_FILE)
                 {
-                    _EditStep.UsePlayList = 0;
+                    _EditStep.UsePlayList = (int)UsePlayListType.USE_FILE;
                     _EditStep.PlayNo = 0;
                     PlayName = "";
                     PlayInfo = "";
@@ -2611,9 +2611,9 @@ namespace DTDR_Next.view.page
         {
             if (_EditStep != null)
             {
-                if (_EditStep.UsePlayList != 1)
+                if (_EditStep.UsePlayList != (int)UsePlayListType.USE_LIST)
                 {
-                    _EditStep.UsePlayList = 1;
+                    _EditStep.UsePlayList = (int)UsePlayListType.USE_LIST;
                     _EditStep.PlayNo = 0;
                     PlayName = "";
                     PlayInfo = "";
@@ -2894,7 +2894,7 @@ namespace DTDR_Next.view.page
             {
                 // A time-bounded or control step starting at 23:59:59 moves to 23:59:58, so an end
                 // one second later still fits in the day.
-                if((tmp.EndType == "time") || (tmp.StepType == 3))
+                if((tmp.EndType == "time") || (tmp.StepType == (int)PatternStepType.CTRLOUT))
                 {
                     //23:59:59時間指定が出来ないように修正
                     if((tmp.StepStartTime.Hour == 23) && (tmp.StepStartTime.Minute == 59) && (tmp.StepStartTime.Second == 59))
