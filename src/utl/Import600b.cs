@@ -42,7 +42,7 @@ namespace DTDR_Next.utl
                 {
                     // type 0: chime (SD chime list 7), 1: bgm (SD bgm list 9), as ImportAudioWithoutGui
                     int type = Path.GetFileName(file).ToLower().Contains("bgm") ? 1 : 0;
-                    int listType = (type == 0) ? 7 : 9;
+                    int listType = (type == 0) ? (int)AudioFileViewModel.LIST_TYPE.SD_CHIME : (int)AudioFileViewModel.LIST_TYPE.SD_BGM;
                     int no = audioVM.GetFreeNumber(listType);
 
                     // The conversion runs off the UI thread; the list is changed back on it.

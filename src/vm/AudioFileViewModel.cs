@@ -95,12 +95,12 @@ namespace DTDR_Next.vm
                 case 1: return InternalPresetChimeList;
                 case 2: return InternalPresetAnnounceList;
                 case 3: return InternalPresetBgmList;
-                case 4: return InternalMemChimeList;
-                case 5: return InternalMemAnnounceList;
-                case 6: return InternalMemBgmList;
-                case 7: return InternalSdChimeList;
-                case 8: return InternalSdAnnounceList;
-                case 9: return InternalSdBgmList;
+                case (int)LIST_TYPE.INTERNAL_CHIME: return InternalMemChimeList;
+                case (int)LIST_TYPE.INTERNAL_ANNOUNCE: return InternalMemAnnounceList;
+                case (int)LIST_TYPE.INTERNAL_BGM: return InternalMemBgmList;
+                case (int)LIST_TYPE.SD_CHIME: return InternalSdChimeList;
+                case (int)LIST_TYPE.SD_ANNOUNCE: return InternalSdAnnounceList;
+                case (int)LIST_TYPE.SD_BGM: return InternalSdBgmList;
                 default: return null;
             }
         }
@@ -200,7 +200,7 @@ namespace DTDR_Next.vm
         /// </summary>
         public long UserFileSize()
         {
-            return SumSize(4, 9);
+            return SumSize((int)LIST_TYPE.INTERNAL_CHIME, (int)LIST_TYPE.SD_BGM);
         }
 
         /// <summary>
@@ -208,7 +208,7 @@ namespace DTDR_Next.vm
         /// </summary>
         public long UserInternalFileSize()
         {
-            return SumSize(4, 6);
+            return SumSize((int)LIST_TYPE.INTERNAL_CHIME, (int)LIST_TYPE.INTERNAL_BGM);
         }
 
         private long SumSize(int from, int to)
@@ -416,7 +416,7 @@ namespace DTDR_Next.vm
         {
             string prj = _MainVM.prjPath;
             List<string> registered = new List<string>();
-            for (int listType = 4; listType <= 9; listType++)
+            for (int listType = (int)LIST_TYPE.INTERNAL_CHIME; listType <= (int)LIST_TYPE.SD_BGM; listType++)
             {
                 string sub = GetSubFolder(listType);
                 Directory.CreateDirectory(prj + sub);

@@ -982,27 +982,27 @@ namespace DTDR_Next.vm
             // giving a name like "000.wav" directly under the project (or temp) folder.
             switch (_AudioVM.ListType)
             {
-                case 5:
+                case (int)AudioFileViewModel.LIST_TYPE.INTERNAL_ANNOUNCE:
                     fildPath += "\\audio\\user\\internal\\announce";
                     srvName = "user_int_anc";
                     break;
-                case 4:
+                case (int)AudioFileViewModel.LIST_TYPE.INTERNAL_CHIME:
                     fildPath += "\\audio\\user\\internal\\chime";
                     srvName = "user_int_chm";
                     break;
-                case 6:
+                case (int)AudioFileViewModel.LIST_TYPE.INTERNAL_BGM:
                     fildPath += "\\audio\\user\\internal\\bgm";
                     srvName = "user_int_bgm";
                     break;
-                case 8:
+                case (int)AudioFileViewModel.LIST_TYPE.SD_ANNOUNCE:
                     fildPath += "\\audio\\user\\sd\\announce";
                     srvName = "user_sd_anc";
                     break;
-                case 7:
+                case (int)AudioFileViewModel.LIST_TYPE.SD_CHIME:
                     fildPath += "\\audio\\user\\sd\\chime";
                     srvName = "user_sd_chm";
                     break;
-                case 9:
+                case (int)AudioFileViewModel.LIST_TYPE.SD_BGM:
                     fildPath += "\\audio\\user\\sd\\bgm";
                     srvName = "user_sd_bgm";
                     break;
@@ -1297,27 +1297,27 @@ namespace DTDR_Next.vm
 
             switch (_AudioVM.ListType)
             {
-                case 5:
+                case (int)AudioFileViewModel.LIST_TYPE.INTERNAL_ANNOUNCE:
                     fildPath += "\\audio\\user\\internal\\announce";
                     srvName = "user_int_anc";
                     break;
-                case 4:
+                case (int)AudioFileViewModel.LIST_TYPE.INTERNAL_CHIME:
                     fildPath += "\\audio\\user\\internal\\chime";
                     srvName = "user_int_chm";
                     break;
-                case 6:
+                case (int)AudioFileViewModel.LIST_TYPE.INTERNAL_BGM:
                     fildPath += "\\audio\\user\\internal\\bgm";
                     srvName = "user_int_bgm";
                     break;
-                case 8:
+                case (int)AudioFileViewModel.LIST_TYPE.SD_ANNOUNCE:
                     fildPath += "\\audio\\user\\sd\\announce";
                     srvName = "user_sd_anc";
                     break;
-                case 7:
+                case (int)AudioFileViewModel.LIST_TYPE.SD_CHIME:
                     fildPath += "\\audio\\user\\sd\\chime";
                     srvName = "user_sd_chm";
                     break;
-                case 9:
+                case (int)AudioFileViewModel.LIST_TYPE.SD_BGM:
                     fildPath += "\\audio\\user\\sd\\bgm";
                     srvName = "user_sd_bgm";
                     break;

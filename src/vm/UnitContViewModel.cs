@@ -1543,7 +1543,7 @@ namespace DTDR_Next.vm
                 EtherClient client = GetEtherClient(unit);
                 AudioFileViewModel audioVM = AudioFileViewModel.Instance;
                 long sdSize = 0;
-                for (int listType = 7; listType <= 9; listType++)
+                for (int listType = (int)AudioFileViewModel.LIST_TYPE.SD_CHIME; listType <= (int)AudioFileViewModel.LIST_TYPE.SD_BGM; listType++)
                 {
                     foreach (AudioFileList item in audioVM.GetList(listType))
                     {
@@ -1566,13 +1566,13 @@ namespace DTDR_Next.vm
                         result = -1;
                     }
                 }
-                for (int listType = 4; listType <= 9 && result == 0; listType++)
+                for (int listType = (int)AudioFileViewModel.LIST_TYPE.INTERNAL_CHIME; listType <= (int)AudioFileViewModel.LIST_TYPE.SD_BGM && result == 0; listType++)
                 {
-                    string media = (listType < 7) ? "internal" : "sd";
+                    string media = (listType < (int)AudioFileViewModel.LIST_TYPE.SD_CHIME) ? "internal" : "sd";
                     string folder = MainViewModel.Instance.prjPath + AudioFileViewModel.GetSubFolder(listType) + "\\";
                     foreach (AudioFileList item in audioVM.GetList(listType))
                     {
-                        if (await FileSend(unit, AudioKind[(listType - 4) % 3], folder + item.FileName, media, "user") != 0)
+                        if (await FileSend(unit, AudioKind[(listType - (int)AudioFileViewModel.LIST_TYPE.INTERNAL_CHIME) % 3], folder + item.FileName, media, "user") != 0)
                         {
                             result = -1;
                         }
