@@ -744,10 +744,10 @@ namespace DTDR_Next.model
     /// </summary>
     public class NameList
     {
-        public NameList(int a, string b)
+        public NameList(int code, string type)
         {
-            this.Code = a;
-            this.Type = b;
+            this.Code = code;
+            this.Type = type;
         }
 
         public int Code { get; set; }
@@ -756,11 +756,11 @@ namespace DTDR_Next.model
     }
     public class NameListCategory
     {
-        public NameListCategory(int a, string b, string c)
+        public NameListCategory(int code, string type, string category)
         {
-            this.Code = a;
-            this.Type = b;
-            this.Category = c;
+            this.Code = code;
+            this.Type = type;
+            this.Category = category;
         }
 
         public int Code { get; set; }
@@ -775,10 +775,10 @@ namespace DTDR_Next.model
     /// </summary>
     public class NameListObject
     {
-        public NameListObject(int a, System.Windows.Media.PathGeometry b)
+        public NameListObject(int code, System.Windows.Media.PathGeometry type)
         {
-            this.Code = a;
-            this.Type = b;
+            this.Code = code;
+            this.Type = type;
         }
 
         public int Code { get; set; }
@@ -789,20 +789,20 @@ namespace DTDR_Next.model
     public class NameListIp
     {
         /// <summary>
-        /// Passing an empty string for b is the same as omitting it. Type then shows the IP
+        /// Passing an empty string for type is the same as omitting it. Type then shows the IP
         /// address, so a list entry is never blank when no label is given.
         /// </summary>
-        public NameListIp(int a, string ip, string b = "")
+        public NameListIp(int code, string ip, string type = "")
         {
-            this.Code = a;
+            this.Code = code;
             //第三引数が指定されていない場合はIPアドレスをセット
-            if(b == "")
+            if(type == "")
             {
                 this.Type = ip;
             }
             else
             {
-                this.Type = b;
+                this.Type = type;
             }
             // IpAddr always keeps the raw address, even when Type holds a display label.
             this.IpAddr = ip;

@@ -670,15 +670,15 @@ namespace DTDR_Next.utl
 
             return true;
         }
-        private bool _AuthorizedFlg;
+        private bool _UnauthorizedFlg;
         /// <summary>
         /// 認証失敗フラグ
         /// 認証失敗時は真
         /// それ以外は偽
         /// </summary>
-        public bool AuthorizedFlg
+        public bool UnauthorizedFlg
         {
-            get { return _AuthorizedFlg; }
+            get { return _UnauthorizedFlg; }
 
         }
 
@@ -690,7 +690,7 @@ namespace DTDR_Next.utl
 
         public async Task<bool> Connect(string ip, int port1, int port2, int timeout, string pass, int type)
         {
-            _AuthorizedFlg = false;
+            _UnauthorizedFlg = false;
             _UserMaxFlg = false;
 
             bool reslt = false;
@@ -800,8 +800,7 @@ namespace DTDR_Next.utl
 
                         if (_PUSH_Client.State == System.Net.WebSockets.WebSocketState.None)
                         {
-                            string wsPuh = ip;
-                            var uriWSPush = new UriBuilder("wss", wsPuh);
+                            var uriWSPush = new UriBuilder("wss", ip);
                             uriWSPush.Path = "push";
                             uriWSPush.Query = _SessionId;
 
@@ -948,7 +947,7 @@ namespace DTDR_Next.utl
                                                 {
                                                     if (_postRes.response.description == "Unauthorized") //アカウント認証失敗
                                                     {
-                                                        _AuthorizedFlg = true;
+                                                        _UnauthorizedFlg = true;
                                                     }
                                                     if (_postRes.response.description == "Account Limit Reached") //アカウント最大数
                                                     {
@@ -1842,24 +1841,24 @@ namespace DTDR_Next.utl
 
                         if (code == APIRESPONSECODE.InternalServerError)
                         {
-                            result = 500;
+                            result = (int)APIRESPONSECODE.InternalServerError;
                         }
                         else if (code == APIRESPONSECODE.NotFound)
                         {
-                            result = 404;
+                            result = (int)APIRESPONSECODE.NotFound;
                         }
                         else if (code == APIRESPONSECODE.Forbidden)
                         {
                             if (cmd == "file/request/audiolist")
                             {
-                                result = 403;
+                                result = (int)APIRESPONSECODE.Forbidden;
                             }
                         }
                         else if (code == APIRESPONSECODE.Unauthorized)
                         {
                             if (cmd == "account/login")
                             {
-                                result = 401;
+                                result = (int)APIRESPONSECODE.Unauthorized;
                             }
                         }
                     }
@@ -2198,16 +2197,16 @@ namespace DTDR_Next.utl
             IncSequence();
 
 
-            var pstSchStp = new WsIdRequest();
-            pstSchStp.header = new WsHeader();
-            pstSchStp.header.method = "POST";
-            pstSchStp.header.uri = cmd;
-            pstSchStp.header.sequence = _SequenceNo;
-            pstSchStp.header.sessionid = _SessionId;
-            pstSchStp.request = new IdRequestData();
-            pstSchStp.request.id = "100";
+            var pstSchStart = new WsIdRequest();
+            pstSchStart.header = new WsHeader();
+            pstSchStart.header.method = "POST";
+            pstSchStart.header.uri = cmd;
+            pstSchStart.header.sequence = _SequenceNo;
+            pstSchStart.header.sessionid = _SessionId;
+            pstSchStart.request = new IdRequestData();
+            pstSchStart.request.id = "100";
 
-            string param = JsonSerializer.Serialize(pstSchStp);
+            string param = JsonSerializer.Serialize(pstSchStart);
 
             int res = await this.PostMessage(cmd, param);
 
@@ -2403,17 +2402,17 @@ namespace DTDR_Next.utl
 
             reqFilePath = path;
 
-            var ret = new WsFileNameRequest();
-            ret.header = new WsHeader();
-            ret.header.method = "POST";
-            ret.header.uri = cmd;
-            ret.header.sequence = _SequenceNo;
-            ret.header.sessionid = _SessionId;
-            ret.request = new FileNameRequestData();
-            ret.request.id = "100";
-            ret.request.filename = filename;
+            var req = new WsFileNameRequest();
+            req.header = new WsHeader();
+            req.header.method = "POST";
+            req.header.uri = cmd;
+            req.header.sequence = _SequenceNo;
+            req.header.sessionid = _SessionId;
+            req.request = new FileNameRequestData();
+            req.request.id = "100";
+            req.request.filename = filename;
 
-            string param = JsonSerializer.Serialize(ret);
+            string param = JsonSerializer.Serialize(req);
 
             int res = await this.PostMessage(cmd, param);
 
@@ -3539,9 +3538,9 @@ namespace DTDR_Next.utl
 
                     var content = new MultipartFormDataContent();
                     content.Add(streamContent);
-                    string getAddr = "https://" + this.UnitData.ip_address + "/upload";
+                    string uploadAddr = "https://" + this.UnitData.ip_address + "/upload";
 
-                    var httpRequest = new HttpRequestMessage(HttpMethod.Post, getAddr);
+                    var httpRequest = new HttpRequestMessage(HttpMethod.Post, uploadAddr);
                     httpRequest.Content = content;
 
                     await webClient.SendAsync(httpRequest);

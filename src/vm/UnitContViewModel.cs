@@ -674,7 +674,7 @@ namespace DTDR_Next.vm
                 else
                 {
                     string msg;
-                    if (client.AuthorizedFlg)
+                    if (client.UnauthorizedFlg)
                     {
                         msg = " に接続できません。パスワードを確認してください。";
                     }
