@@ -317,7 +317,7 @@ namespace DTDR_Next
                             }));
                             _UnitContViewModel.EtherDisConnect(_UnitContViewModel.UnitList[i].Number - 1);
                             _UnitContViewModel.UnitList[i].Connect = 0;
-                            _UnitContViewModel.UnitList[i].Status = 0;
+                            _UnitContViewModel.UnitList[i].Status = (int)model.UNIT_ACT_STATUS.DISCONNECT;
                             // 選択中の詳細画面個別端末と一致した場合は、通信断線の処理
                             if ((_UnitContViewModel.EditUnit.IpAddr1 == _UnitContViewModel.UnitList[i].IpAddr1) &&
                                 (_UnitContViewModel.EditUnit.IpAddr2 == _UnitContViewModel.UnitList[i].IpAddr2) &&

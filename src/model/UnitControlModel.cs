@@ -413,14 +413,14 @@ namespace DTDR_Next.model
                     ColorStatus = 1;
                 }
                 // Comes after the group colours so that statuses 4, 6 and 7 override them.
-                if (6 == _Status || 7 == _Status || 4 == _Status)
+                if ((int)UNIT_ACT_STATUS.PRIORITY == _Status || (int)UNIT_ACT_STATUS.MANUAL == _Status || (int)UNIT_ACT_STATUS.BROADCAST == _Status)
                 {
                     ColorStatus = 2;
                 }
             }
             else
             {
-                if (6 == _Status || 7 == _Status || 4 == _Status)
+                if ((int)UNIT_ACT_STATUS.PRIORITY == _Status || (int)UNIT_ACT_STATUS.MANUAL == _Status || (int)UNIT_ACT_STATUS.BROADCAST == _Status)
                 {
                     ColorStatus = 2;
                 }

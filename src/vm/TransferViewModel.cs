@@ -1043,7 +1043,7 @@ namespace DTDR_Next.vm
                             if (send_result != 0) result = -1;
                             // Any non-zero audio result marks the unit as failed. Only -2
                             // additionally triggers the out-of-SD-space message for that unit.
-                            if (send_result == -2) audioResult = 1;
+                            if (send_result == (int)SEND_ERR_INF.NO_CAPACITY) audioResult = 1;
                         }
                         // システム設定転送
                         if (await _UnitVM.SendProjData(item, CheckSchedule, CheckConfig) != 0) result = -1;

@@ -375,7 +375,7 @@ namespace DTDR_Next.vm
             foreach (UnitControlModel unit in UnitList)
             {
                 unit.Connect = 0;
-                unit.Status = 0;
+                unit.Status = (int)UNIT_ACT_STATUS.DISCONNECT;
             }
         }
 
@@ -398,7 +398,7 @@ namespace DTDR_Next.vm
             EditUnit.ExtUse1 = "off";
             EditUnit.ExtUse2 = "off";
             EditUnit.Connect = 0;
-            EditUnit.Status = 0;
+            EditUnit.Status = (int)UNIT_ACT_STATUS.DISCONNECT;
             EditUnit.Mode = 0;
             EditUnit.Version = "";
         }
@@ -713,7 +713,7 @@ namespace DTDR_Next.vm
                 MainViewModel.Instance.JkpiLog.OutputLog(LogLevel.DEBUG, ex.StackTrace);
             }
             unit.Connect = 0;
-            unit.Status = 0;
+            unit.Status = (int)UNIT_ACT_STATUS.DISCONNECT;
             SyncEditUnit(unit);
         }
 
@@ -766,7 +766,7 @@ namespace DTDR_Next.vm
                 return;
             }
             unit.Connect = 0;
-            unit.Status = 0;
+            unit.Status = (int)UNIT_ACT_STATUS.DISCONNECT;
             SyncEditUnit(unit);
             if (unit.Number == EditUnit.Number)
             {
@@ -1476,7 +1476,7 @@ namespace DTDR_Next.vm
             }
             if (progress == "100")
             {
-                unit.Status = 0;
+                unit.Status = (int)UNIT_ACT_STATUS.DISCONNECT;
                 _ = DisconnectUnit(unit);
             }
             else if (status == 0)

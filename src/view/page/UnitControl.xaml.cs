@@ -158,7 +158,7 @@ namespace DTDR_Next.view.page
             {
                 FunctionData fd = new FunctionData();
                 fd.Name = "";
-                fd.Type = 6;
+                fd.Type = FunctionModel.none;
                 _UnitVM.FunctionList.Add(fd);
             }
             GridFunc1.DataContext = _UnitVM.FunctionList[0];
@@ -744,7 +744,7 @@ namespace DTDR_Next.view.page
                                     // failure branch below calls TransferEnd, so each started
                                     // transfer on a failed path is ended.
                                     await _UnitVM.TransferStart(item);
-                                    item.Status = 5;//ステータス（更新中）
+                                    item.Status = (int)UnitControlModel.STATUS.SW_UPDATE;//ステータス（更新中）
                                     if (await _UnitVM.FileSend(item, "update", FirmPath, "", "") == 0)
                                     {
                                         if (await _UnitVM.Update(item, FirmPath) == 0)
@@ -754,7 +754,7 @@ namespace DTDR_Next.view.page
                                             // while the update runs.
                                             while (true)
                                             {
-                                                if (item.Status != 5)
+                                                if (item.Status != (int)UnitControlModel.STATUS.SW_UPDATE)
                                                 {
                                                     break;
                                                 }
@@ -782,7 +782,7 @@ namespace DTDR_Next.view.page
 
                                                     if (item.Number == _UnitVM.EditUnit.Number)
                                                     {
-                                                        _UnitVM.EditUnit.Status = 0;
+                                                        _UnitVM.EditUnit.Status = (int)UNIT_ACT_STATUS.DISCONNECT;
                                                         _UnitVM.EditUnit.Connect = 0;
                                                     }
                                                 }
@@ -861,7 +861,7 @@ namespace DTDR_Next.view.page
                                 if (item.Status == 1)
                                 {
                                     await _UnitVM.TransferStart(item);
-                                    item.Status = 5;//ステータス（更新中）
+                                    item.Status = (int)UnitControlModel.STATUS.SW_UPDATE;//ステータス（更新中）
                                     if (await _UnitVM.FileSend(item, "update", FirmPath, "", "") == 0)
                                     {
                                         // Here only a result of -1 counts as failure, while the
@@ -897,7 +897,7 @@ namespace DTDR_Next.view.page
                             int flg = 0;
                             foreach (var item in _UnitVM.UnitList)
                             {
-                                if (item.Status == 5)
+                                if (item.Status == (int)UnitControlModel.STATUS.SW_UPDATE)
                                 {
                                     flg = 1;
                                 }
@@ -926,7 +926,7 @@ namespace DTDR_Next.view.page
                                 CnntSubTab.IsSelected = true;
                                 SelectUnitRadBtn.IsChecked = true;
 
-                                _UnitVM.EditUnit.Status = 0;
+                                _UnitVM.EditUnit.Status = (int)UNIT_ACT_STATUS.DISCONNECT;
                                 _UnitVM.EditUnit.Connect = 0;
 
                             }
@@ -2345,7 +2345,7 @@ namespace DTDR_Next.view.page
             CnntSubTab.IsSelected = true;
             SelectUnitRadBtn.IsChecked = true;
 
-            _UnitVM.EditUnit.Status = 0;
+            _UnitVM.EditUnit.Status = (int)UNIT_ACT_STATUS.DISCONNECT;
             _UnitVM.EditUnit.Connect = 0;
         }
 
