@@ -128,11 +128,11 @@ namespace DTDR_Next.vm
 
                 // Priority 0 and 1 map to "first" and "last". Every other value is stored as
                 // "memory", which loads back as 2.
-                if (SystemData.Priority == 0)
+                if (SystemData.Priority == (int)model.SystemData.PRIO_TYPE.FIRST)
                 {
                     ProjectFileSystem.ctrl.input.priority = "first";
                 }
-                else if (SystemData.Priority == 1)
+                else if (SystemData.Priority == (int)model.SystemData.PRIO_TYPE.LAST)
                 {
                     ProjectFileSystem.ctrl.input.priority = "last";
                 }
@@ -140,7 +140,7 @@ namespace DTDR_Next.vm
                 {
                     ProjectFileSystem.ctrl.input.priority = "memory";
                 }
-                if (SystemData.Trigger == 0)
+                if (SystemData.Trigger == (int)model.SystemData.TRIGGER_TYPE.PULSE)
                 {
                     ProjectFileSystem.ctrl.input.trigger = "pulse";
                 }
@@ -427,7 +427,7 @@ namespace DTDR_Next.vm
                                     // Every BGM step is written as "bgm", whatever its Type value
                                     // is.
                                     step[j].type = "bgm";
-                                    if (playlistPattern.StepList[j].SrcFolder == 0)
+                                    if (playlistPattern.StepList[j].SrcFolder == (int)FileFolderType.INTERNAL)
                                     {
                                         step[j].media = "internal";
                                     }
@@ -435,7 +435,7 @@ namespace DTDR_Next.vm
                                     {
                                         step[j].media = "sd";
                                     }
-                                    if (playlistPattern.StepList[j].Preset == 1)
+                                    if (playlistPattern.StepList[j].Preset == (int)PresetType.PRESET)
                                     {
                                         step[j].src = "preset";
                                     }
@@ -587,7 +587,7 @@ namespace DTDR_Next.vm
                                     {
                                         step[j].type = "announce";
                                     }
-                                    if (playlistPattern.StepList[j].SrcFolder == 0)
+                                    if (playlistPattern.StepList[j].SrcFolder == (int)FileFolderType.INTERNAL)
                                     {
                                         step[j].media = "internal";
                                     }
@@ -595,7 +595,7 @@ namespace DTDR_Next.vm
                                     {
                                         step[j].media = "sd";
                                     }
-                                    if (playlistPattern.StepList[j].Preset == 1)
+                                    if (playlistPattern.StepList[j].Preset == (int)PresetType.PRESET)
                                     {
                                         step[j].src = "preset";
                                     }
@@ -671,23 +671,23 @@ namespace DTDR_Next.vm
             // to the last branch of each mapping instead of failing.
             if (ProjectFileSystem.ctrl.input.priority == "first")
             {
-                SystemData.Priority = 0;
+                SystemData.Priority = (int)model.SystemData.PRIO_TYPE.FIRST;
             }
             else if (ProjectFileSystem.ctrl.input.priority == "last")
             {
-                SystemData.Priority = 1;
+                SystemData.Priority = (int)model.SystemData.PRIO_TYPE.LAST;
             }
             else
             {
-                SystemData.Priority = 2;
+                SystemData.Priority = (int)model.SystemData.PRIO_TYPE.MEMORY;
             }
             if (ProjectFileSystem.ctrl.input.trigger == "pulse")
             {
-                SystemData.Trigger = 0;
+                SystemData.Trigger = (int)model.SystemData.TRIGGER_TYPE.PULSE;
             }
             else
             {
-                SystemData.Trigger = 1;
+                SystemData.Trigger = (int)model.SystemData.TRIGGER_TYPE.LEVEL;
             }
             // int.Parse throws on a missing or non-numeric value. Settings assigned before the
             // throw keep their new values and the flags stay set.
@@ -895,11 +895,11 @@ namespace DTDR_Next.vm
                                     // writes back as "sd".
                                     if (p.step[i].media == "internal")
                                     {
-                                        media = 0;
+                                        media = (int)FileFolderType.INTERNAL;
                                     }
                                     else
                                     {
-                                        media = 1;
+                                        media = (int)FileFolderType.SD;
                                     }
                                     // プレイリスト種別
                                     int type;
@@ -917,11 +917,11 @@ namespace DTDR_Next.vm
                                     int preset;
                                     if (p.step[i].src == "preset")
                                     {
-                                        preset = 1;
+                                        preset = (int)PresetType.PRESET;
                                     }
                                     else
                                     {
-                                        preset = 0;
+                                        preset = (int)PresetType.USER;
                                     }
                                     model.PlaylistStep step = new model.PlaylistStep(i + 1,
                                         type,
@@ -1005,21 +1005,21 @@ namespace DTDR_Next.vm
                                     int media;
                                     if (p.step[i].media == "internal")
                                     {
-                                        media = 0;
+                                        media = (int)FileFolderType.INTERNAL;
                                     }
                                     else
                                     {
-                                        media = 1;
+                                        media = (int)FileFolderType.SD;
                                     }
                                     // 音源種別(プリセット/ユーザ)
                                     int preset;
                                     if (p.step[i].src == "preset")
                                     {
-                                        preset = 1;
+                                        preset = (int)PresetType.PRESET;
                                     }
                                     else
                                     {
-                                        preset = 0;
+                                        preset = (int)PresetType.USER;
                                     }
                                     // BGM steps are always stored with type 0; only chime steps
                                     // carry type 1 or 2.

@@ -1030,8 +1030,8 @@ namespace DTDR_Next.vm
             {
                 AudioType = 2;
             }
-            AudioPreset = (param.list == "preset") ? 1 : 0;
-            AudioFileFolder = (param.list == "sd") ? 1 : 0;
+            AudioPreset = (param.list == "preset") ? (int)PresetType.PRESET : (int)PresetType.USER;
+            AudioFileFolder = (param.list == "sd") ? (int)FileFolderType.SD : (int)FileFolderType.INTERNAL;
             AudioPlayNo = int.Parse(param.no);
             Volume = int.Parse(param.vol);
             Repeat = (param.repeat == "on") ? 1 : 0;
@@ -1173,8 +1173,8 @@ namespace DTDR_Next.vm
                         }
                         pattern.AddStep(new PlaylistStep(i + 1,
                             type,
-                            (s.media == "internal") ? 0 : 1,
-                            (s.src == "preset") ? 1 : 0,
+                            (s.media == "internal") ? (int)FileFolderType.INTERNAL : (int)FileFolderType.SD,
+                            (s.src == "preset") ? (int)PresetType.PRESET : (int)PresetType.USER,
                             int.Parse(s.id),
                             int.Parse(s.volume),
                             int.Parse(s.blank.minute),
