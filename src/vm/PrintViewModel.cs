@@ -86,62 +86,62 @@ namespace DTDR_Next.vm
                 string strName = "";
                 string strVol = "-";
 
-                if ( fd.InputType == 0 )
+                if ( fd.InputType == (int)INPUT_SELECT.INPUT_NONE )
                 {
                     strType = "[機能なし]";
                 }
-                else if( fd.InputType == 1 )
+                else if( fd.InputType == (int)INPUT_SELECT.INPUT_CHIME )
                 {
-                    if( fd.UsePlaylist == 1 )
+                    if( fd.UsePlaylist == (int)UsePlayListType.USE_LIST )
                         strType = "[プレイリスト]";
                     else
                         strType = "[チャイム]";
                 }
-                else if( fd.InputType == 2 ) 
+                else if( fd.InputType == (int)INPUT_SELECT.INPUT_ANNOUNCE ) 
                 {
-                    if( fd.UsePlaylist == 1 )
+                    if( fd.UsePlaylist == (int)UsePlayListType.USE_LIST )
                         strType = "[プレイリスト]";
                     else
                         strType = "[アナウンス]";
                 }
-                else if( fd.InputType == 3 ) 
+                else if( fd.InputType == (int)INPUT_SELECT.INPUT_BGM ) 
                 {
-                    if( fd.UsePlaylist == 1 )
+                    if( fd.UsePlaylist == (int)UsePlayListType.USE_LIST )
                         strType = "[BGMプレイリスト]";
                     else
                         strType = "[BGM]";
                 }
-                else if( fd.InputType == 4 )
+                else if( fd.InputType == (int)INPUT_SELECT.INPUT_CTRL )
                 {
                     strType = "[制御出力]";
                 }
-                else if( fd.InputType == 5 ) 
+                else if( fd.InputType == (int)INPUT_SELECT.INPUT_PATTERN ) 
                 {
                     strType = "[日課パターン]";
 
                     strName = _MainVM.GetPatternName(fd.PlayNo);
                  }
-                else if( fd.InputType == 6 ) 
+                else if( fd.InputType == (int)INPUT_SELECT.INPUT_STOP_AUDIO ) 
                 {
                     strType = "[音源再生停止]";
                 }
-                else if( fd.InputType == 7 ) 
+                else if( fd.InputType == (int)INPUT_SELECT.INPUT_STOP_CTRL ) 
                 {
                     strType = "[制御出力停止]";
                 }
-                else if( fd.InputType == 8 ) 
+                else if( fd.InputType == (int)INPUT_SELECT.INPUT_STOP_PATTERN ) 
                 {
                     strType = "[日課パターン停止]";
                 }
-                else if( fd.InputType == 9 )
+                else if( fd.InputType == (int)INPUT_SELECT.INPUT_STOP_SCHEDULE )
                 {
                     strType = "[スケジュール停止]";
                 }
-                else if (fd.InputType == 10)
+                else if (fd.InputType == (int)INPUT_SELECT.INPUT_TIME_CORRECT)
                 {
                     strType = "[時刻補正]";
                 }
-                else if (fd.InputType == 11)
+                else if (fd.InputType == (int)INPUT_SELECT.INPUT_MEM_CLEAR)
                 {
                     strType = "[順次記憶消去]";
                 }
@@ -177,10 +177,10 @@ namespace DTDR_Next.vm
                         }
                     }
 
-                    if (fd.Shuffle == 1) strShuffle = "ON";
+                    if (fd.Shuffle == (int)ShuffleType.RANDOM) strShuffle = "ON";
 
                     //プレイリスト再生設定の場合
-                    if( fd.UsePlaylist == 1 )
+                    if( fd.UsePlaylist == (int)UsePlayListType.USE_LIST )
                     {
                         strName = MainViewModel.Instance.GetPLaylistName((fd.InputType - 1), fd.PlayNo);
                     }
@@ -304,9 +304,9 @@ namespace DTDR_Next.vm
                         }
                     }
 
-                    if (fd.Shuffle == 1) strShuffle = "ON";
+                    if (fd.Shuffle == (int)ShuffleType.RANDOM) strShuffle = "ON";
 
-                    if (fd.UsePlaylist == 1)
+                    if (fd.UsePlaylist == (int)UsePlayListType.USE_LIST)
                     {
                         strName = MainViewModel.Instance.GetPLaylistName(fd.Type, fd.PlayNo);
                     }
@@ -320,35 +320,35 @@ namespace DTDR_Next.vm
                 // Type values outside 0 to 6 leave the type column blank.
                 switch (fd.Type)
                 {
-                    case 0:
-                        if( fd.UsePlaylist == 1)
+                    case (int)FUNC_TYPE.FUNC_CHIME:
+                        if( fd.UsePlaylist == (int)UsePlayListType.USE_LIST)
                             strType = "[プレイリスト]";
                         else
                             strType = "[チャイム]";
                         break;
-                    case 1:
-                        if (fd.UsePlaylist == 1)
+                    case (int)FUNC_TYPE.FUNC_ANNOUNCE:
+                        if (fd.UsePlaylist == (int)UsePlayListType.USE_LIST)
                             strType = "[プレイリスト]";
                         else
                             strType = "[アナウンス]";
                         break;
-                    case 2:
-                        if (fd.UsePlaylist == 1)
+                    case (int)FUNC_TYPE.FUNC_BGM:
+                        if (fd.UsePlaylist == (int)UsePlayListType.USE_LIST)
                             strType = "[BGMプレイリスト]";
                         else
                             strType = "[BGM]";
                         break;
-                    case 3:
+                    case (int)FUNC_TYPE.FUNC_CTRL:
                         strType = "[制御出力]";
                         break;
-                    case 4:
+                    case (int)FUNC_TYPE.FUNC_PATTERN:
                         strType = "[日課パターン]";
                         strName = _MainVM.GetPatternName(fd.PlayNo);
                         break;
-                    case 5:
+                    case (int)FUNC_TYPE.FUNC_STOP:
                         strType = "[スケジュール停止]";
                         break;
-                    case 6:
+                    case (int)FUNC_TYPE.FUNC_NONE:
                         strType = "[機能なし]";
                         break;
                 }
