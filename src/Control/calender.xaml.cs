@@ -1611,7 +1611,7 @@ namespace DTDR_Next.Control
                             DateInfo cmp_di = CreateRec[i].Tag as DateInfo;
                             if (cmp_di != null)
                             {
-                                if ((int)cmp_di.Date.DayOfWeek == 0)
+                                if (cmp_di.Date.DayOfWeek == DayOfWeek.Sunday)
                                 {
                                     if (DispType == 0)
                                     {
@@ -1665,7 +1665,7 @@ namespace DTDR_Next.Control
                                 {
                                     if (this_di.Day == cmp_di.Day)
                                     {
-                                        if ((int)cmp_di.Date.DayOfWeek == 0)
+                                        if (cmp_di.Date.DayOfWeek == DayOfWeek.Sunday)
                                         {
                                             if (DispType == 0)
                                             {

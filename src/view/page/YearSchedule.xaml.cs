@@ -969,7 +969,7 @@ namespace DTDR_Next.view.page
                             // SelectWeek_Checked disables this checkbox, and the weekday branch
                             // below does not test it.
                             if (true == CheckExcluteSun.IsChecked &&
-                                (int)_time.DayOfWeek == 0)
+                                _time.DayOfWeek == DayOfWeek.Sunday)
                             {
                                 continue;
                             }
