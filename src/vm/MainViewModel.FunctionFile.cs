@@ -41,11 +41,11 @@ namespace DTDR_Next.vm
                 // pattern, 6 stop audio, 7 stop control output, 8 stop pattern, 9 stop schedule,
                 // 10 time sync and 11 clear. Every other value, including 1, 2, 3 and any unknown
                 // number, falls into the audio branch at the end.
-                if (_CtrlInputList[idx].InputType == 0)
+                if (_CtrlInputList[idx].InputType == (int)INPUT_SELECT.INPUT_NONE)
                 {
                     kmodel.type = "none";
                 }
-                else if (_CtrlInputList[idx].InputType == 4)
+                else if (_CtrlInputList[idx].InputType == (int)INPUT_SELECT.INPUT_CTRL)
                 {
                     // 制御出力
                     kmodel.type                  = "ctrlout";
@@ -120,7 +120,7 @@ namespace DTDR_Next.vm
                     else if (_CtrlInputList[idx].OutputTerminal28 == 2) {exp03.no[7] = "end"; }
                     kmodel.ctrlout.unit[2] = exp03;
                 }
-                else if (_CtrlInputList[idx].InputType == 7)
+                else if (_CtrlInputList[idx].InputType == (int)INPUT_SELECT.INPUT_STOP_CTRL)
                 {
                     // 停止[制御出力]
                     kmodel.type                  = "stop";
@@ -172,7 +172,7 @@ namespace DTDR_Next.vm
                     if (_CtrlInputList[idx].OutputTerminal28 != 0) { exp03.no[7] = "on"; }
                     kmodel.stop.ctrlout.unit[2] = exp03;
                 }
-                else if (_CtrlInputList[idx].InputType == 9)
+                else if (_CtrlInputList[idx].InputType == (int)INPUT_SELECT.INPUT_STOP_SCHEDULE)
                 {
                     // 停止[予約]
                     kmodel.type           = "stop";
@@ -190,7 +190,7 @@ namespace DTDR_Next.vm
                         kmodel.stop.schedule.duration = _CtrlInputList[idx].PlayTime.ToString(); // "1"
                     }
                 }
-                else if (_CtrlInputList[idx].InputType == 5)
+                else if (_CtrlInputList[idx].InputType == (int)INPUT_SELECT.INPUT_PATTERN)
                 {
                     kmodel.type              = "pattern";
                     kmodel.pattern           = new model.FunctionPatternSetting();
@@ -205,11 +205,11 @@ namespace DTDR_Next.vm
                         kmodel.pattern.duration = _CtrlInputList[idx].PlayTime.ToString(); // "1"
                     }
                 }
-                else if (_CtrlInputList[idx].InputType == 10)
+                else if (_CtrlInputList[idx].InputType == (int)INPUT_SELECT.INPUT_TIME_CORRECT)
                 {
                     kmodel.type       = "timeSync";
                 }
-                else if (_CtrlInputList[idx].InputType == 6)
+                else if (_CtrlInputList[idx].InputType == (int)INPUT_SELECT.INPUT_STOP_AUDIO)
                 {
                     // 停止[オーディオ]
                     kmodel.type       = "stop";
@@ -222,14 +222,14 @@ namespace DTDR_Next.vm
                     if      (_CtrlInputList[idx].OutputAudio1ch) { kmodel.stop.audio.ch[0] = "on"; }
                     if (_CtrlInputList[idx].OutputAudio2ch)      { kmodel.stop.audio.ch[1] = "on"; }
                 }
-                else if (_CtrlInputList[idx].InputType == 8)
+                else if (_CtrlInputList[idx].InputType == (int)INPUT_SELECT.INPUT_STOP_PATTERN)
                 {
                     // 停止[パターン]
                     kmodel.type  = "stop";
                     kmodel.stop  = new model.FunctionStopSetting();
                     kmodel.stop.type = "pattern";
                 }
-                else if (_CtrlInputList[idx].InputType == 11)
+                else if (_CtrlInputList[idx].InputType == (int)INPUT_SELECT.INPUT_MEM_CLEAR)
                 {
                     kmodel.type = "clear";
                 }
@@ -241,18 +241,18 @@ namespace DTDR_Next.vm
                     kmodel.audio              = new model.FunctionAudioSetting();
                     // A UsePlaylist value of 0 picks a single file. Any other value picks a
                     // playlist.
-                    if (_CtrlInputList[idx].UsePlaylist == 0)
+                    if (_CtrlInputList[idx].UsePlaylist == (int)UsePlayListType.USE_FILE)
                     {
                         kmodel.audio.type     = "file";
 
                         kmodel.audio.file     = new model.FunctionAudiofileSetting();
                         // InputType 1 is chime and 2 is announce. Every other value that reaches
                         // this point, 3 or unknown, is saved as bgm.
-                        if (_CtrlInputList[idx].InputType == 1)
+                        if (_CtrlInputList[idx].InputType == (int)INPUT_SELECT.INPUT_CHIME)
                         {
                             kmodel.audio.file.type    = "chime";
                         }
-                        else if (_CtrlInputList[idx].InputType == 2)
+                        else if (_CtrlInputList[idx].InputType == (int)INPUT_SELECT.INPUT_ANNOUNCE)
                         {
                             kmodel.audio.file.type    = "announce";
                         }
@@ -261,7 +261,7 @@ namespace DTDR_Next.vm
                             kmodel.audio.file.type    = "bgm";
                         }
                         // プリセットかユーザか
-                        if (_CtrlInputList[idx].Preset == 1)
+                        if (_CtrlInputList[idx].Preset == (int)PresetType.PRESET)
                         {
                             kmodel.audio.file.src     = "preset";
                         }
@@ -270,7 +270,7 @@ namespace DTDR_Next.vm
                             kmodel.audio.file.src     = "user";
                         }
                         // 本体＋SDカードか、ＳＤカードのみか
-                        if (_CtrlInputList[idx].FileFolder == 0)
+                        if (_CtrlInputList[idx].FileFolder == (int)FileFolderType.INTERNAL)
                         {
                             kmodel.audio.file.media   = "internal"; // 本体＋SDカード
                         }
@@ -287,7 +287,7 @@ namespace DTDR_Next.vm
                         kmodel.audio.playlist          = new model.FunctionAudioPlaylistSetting();
                         // Only InputType 3 gives a bgm playlist. Types 1, 2 and unknown values
                         // share the chime_announce playlist.
-                        if (_CtrlInputList[idx].InputType == 3)
+                        if (_CtrlInputList[idx].InputType == (int)INPUT_SELECT.INPUT_BGM)
                         {
                             kmodel.audio.playlist.type = "bgm";
                         }
@@ -299,7 +299,7 @@ namespace DTDR_Next.vm
                         kmodel.audio.playlist.id = _CtrlInputList[idx].PlayNo.ToString();
                         // Only a Shuffle value of 0 is saved as "false". Any other value is saved
                         // as "true". Both are strings, not JSON booleans.
-                        if (_CtrlInputList[idx].Shuffle == 0)
+                        if (_CtrlInputList[idx].Shuffle == (int)ShuffleType.NORMAL)
                         { 
                             kmodel.audio.playlist.shuffle = "false";
                         }

@@ -37,8 +37,8 @@ namespace DTDR_Next.vm
             // Defaults for settings the chosen type does not supply: volume 8, play once, internal
             // folder, no playlist, stop parameter 1.
             dat.Volume = 8;
-            dat.UsePlaylist = 0;
-            dat.FileFolder = 0;
+            dat.UsePlaylist = (int)UsePlayListType.USE_FILE;
+            dat.FileFolder = (int)FileFolderType.INTERNAL;
             dat.PlayNo = 0;
 
             dat.PlayTime = 1;
@@ -51,11 +51,11 @@ namespace DTDR_Next.vm
 
             // InputType starts at 0 and each branch below replaces it. An unknown item.type keeps
             // 0 and leaves Type at its default.
-            dat.InputType = 0;
+            dat.InputType = (int)INPUT_SELECT.INPUT_NONE;
             if (item.type == "none")
             {
-                dat.Type = 6;
-                dat.InputType = 0;
+                dat.Type = (int)FUNC_TYPE.FUNC_NONE;
+                dat.InputType = (int)INPUT_SELECT.INPUT_NONE;
             }
             else if (item.type == "audio")
             {
@@ -102,45 +102,45 @@ namespace DTDR_Next.vm
 
                 if (item.audio.type == "file")
                 {
-                    dat.UsePlaylist = 0;
+                    dat.UsePlaylist = (int)UsePlayListType.USE_FILE;
                     // Type and InputType move in pairs: chime 0/1, announce 1/2, anything else
                     // 2/3. Keep the pairs matched when adding a file type.
                     if (item.audio.file.type == "chime")
                     {
-                        dat.Type = 0;
-                        dat.InputType = 1;
+                        dat.Type = (int)FUNC_TYPE.FUNC_CHIME;
+                        dat.InputType = (int)INPUT_SELECT.INPUT_CHIME;
                     }
                     else if (item.audio.file.type == "announce")
                     {
-                        dat.Type = 1;
-                        dat.InputType = 2;
+                        dat.Type = (int)FUNC_TYPE.FUNC_ANNOUNCE;
+                        dat.InputType = (int)INPUT_SELECT.INPUT_ANNOUNCE;
                     }
                     else
                     {
-                        dat.Type = 2;
-                        dat.InputType = 3;
+                        dat.Type = (int)FUNC_TYPE.FUNC_BGM;
+                        dat.InputType = (int)INPUT_SELECT.INPUT_BGM;
                     }
 
                     // Only "internal" gives folder 0; every other media value is treated as folder
                     // 1.
                     if (item.audio.file.media == "internal")
                     {
-                        dat.FileFolder = 0;
+                        dat.FileFolder = (int)FileFolderType.INTERNAL;
                     }
                     else
                     {
-                        dat.FileFolder = 1;
+                        dat.FileFolder = (int)FileFolderType.SD;
                     }
 
                     // The flag is inverted relative to the string: "preset" gives 1 and any other
                     // source gives 0.
                     if (item.audio.file.src == "preset")
                     {
-                        dat.Preset = 1;
+                        dat.Preset = (int)PresetType.PRESET;
                     }
                     else
                     {
-                        dat.Preset = 0;
+                        dat.Preset = (int)PresetType.USER;
 
                     }
 
@@ -151,19 +151,19 @@ namespace DTDR_Next.vm
                 {
                     // Any audio type other than "file" is read as a playlist, so
                     // item.audio.playlist must be present.
-                    dat.UsePlaylist = 1;
+                    dat.UsePlaylist = (int)UsePlayListType.USE_LIST;
 
                     // A chime_announce playlist shares Type 0 and InputType 1 with a chime file;
                     // all other playlists share 2/3 with the third file kind.
                     if (item.audio.playlist.type == "chime_announce")
                     {
-                        dat.Type = 0;
-                        dat.InputType = 1;
+                        dat.Type = (int)FUNC_TYPE.FUNC_CHIME;
+                        dat.InputType = (int)INPUT_SELECT.INPUT_CHIME;
                     }
                     else
                     {
-                        dat.Type = 2;
-                        dat.InputType = 3;
+                        dat.Type = (int)FUNC_TYPE.FUNC_BGM;
+                        dat.InputType = (int)INPUT_SELECT.INPUT_BGM;
 
                     }
                     dat.PlayNo = int.Parse(item.audio.playlist.id);
@@ -171,18 +171,18 @@ namespace DTDR_Next.vm
                     // Shuffle is on only for the exact lowercase string "true".
                     if (item.audio.playlist.shuffle == "true")
                     {
-                        dat.Shuffle = 1;
+                        dat.Shuffle = (int)ShuffleType.RANDOM;
                     }
                     else
                     {
-                        dat.Shuffle = 0;
+                        dat.Shuffle = (int)ShuffleType.NORMAL;
                     }
                 }
             }
             else if (item.type == "pattern")
             {
-                dat.Type = 4;
-                dat.InputType = 5;
+                dat.Type = (int)FUNC_TYPE.FUNC_PATTERN;
+                dat.InputType = (int)INPUT_SELECT.INPUT_PATTERN;
                 dat.PlayNo = int.Parse(item.pattern.id);
                 // "continue" gives PlayTime 0; otherwise duration must parse as an integer.
                 if (item.pattern.duration == "continue")
@@ -200,23 +200,23 @@ namespace DTDR_Next.vm
             {
                 // Terminal states for ctrlout are filled by the shared block after this chain,
                 // which also runs for audio.
-                dat.Type = 3;
-                dat.InputType = 4;
+                dat.Type = (int)FUNC_TYPE.FUNC_CTRL;
+                dat.InputType = (int)INPUT_SELECT.INPUT_CTRL;
             }
             else if (item.type == "clear")
             {
                 // "clear" sets only InputType; Type keeps its default.
-                dat.InputType = 11;
+                dat.InputType = (int)INPUT_SELECT.INPUT_MEM_CLEAR;
             }
             else if (item.type == "stop")
             {
                 // Every stop type shares Type 5, and StopType with InputType tells them apart:
                 // audio 0/6, pattern 1/8, schedule 2/9, the rest 3/7.
-                dat.Type = 5;
+                dat.Type = (int)FUNC_TYPE.FUNC_STOP;
                 if (item.stop.type == "audio")
                 {
                     dat.StopType = 0;
-                    dat.InputType = 6;
+                    dat.InputType = (int)INPUT_SELECT.INPUT_STOP_AUDIO;
                     if (item.stop.audio.ch[0] == "on")
                     {
                         dat.OutputAudio1ch = true;
@@ -229,12 +229,12 @@ namespace DTDR_Next.vm
                 else if (item.stop.type == "pattern")
                 {
                     dat.StopType = 1;
-                    dat.InputType = 8;
+                    dat.InputType = (int)INPUT_SELECT.INPUT_STOP_PATTERN;
                 }
                 else if (item.stop.type == "schedule")
                 {
                     dat.StopType = 2;
-                    dat.InputType = 9;
+                    dat.InputType = (int)INPUT_SELECT.INPUT_STOP_SCHEDULE;
                     // StopParam and PlayTime carry the same value, with 0 for "continue" and
                     // otherwise the parsed duration, e.g. "15" sets both to 15.
                     if (item.stop.schedule.duration == "continue")
@@ -254,7 +254,7 @@ namespace DTDR_Next.vm
                     // Any stop type not matched above is read as a control-output stop, so
                     // item.stop.ctrlout must be present with three units of eight entries each.
                     dat.StopType = 3;
-                    dat.InputType = 7;
+                    dat.InputType = (int)INPUT_SELECT.INPUT_STOP_CTRL;
                     // Here a terminal is either 1 ("on") or left at its default. Terminal names
                     // pair unit index with position, so unit 0 gives 01-08, unit 1 gives 11-18 and
                     // unit 2 gives 21-28.
@@ -358,7 +358,7 @@ namespace DTDR_Next.vm
             }
             else if (item.type == "timeSync")
             {
-                dat.InputType = 10;
+                dat.InputType = (int)INPUT_SELECT.INPUT_TIME_CORRECT;
             }
 
             // Audio entries use the same terminal block as ctrlout, so a sound can drive outputs

@@ -184,7 +184,7 @@ namespace DTDR_Next.vm
                     tmpFunc.audio = new FunctionAudioSetting();
 
                     //単一ファイルモード
-                    if (_FunctionKeyList[i].UsePlaylist == 0)
+                    if (_FunctionKeyList[i].UsePlaylist == (int)UsePlayListType.USE_FILE)
                     {
                         tmpFunc.audio.type = "file";
                         tmpFunc.audio.file = new FunctionAudiofileSetting();
@@ -196,7 +196,7 @@ namespace DTDR_Next.vm
 
 
                         //フォルダ設定
-                        if (_FunctionKeyList[i].FileFolder == 0)//内蔵メモリー
+                        if (_FunctionKeyList[i].FileFolder == (int)FileFolderType.INTERNAL)//内蔵メモリー
                         {
                             tmpFunc.audio.file.media = "internal";
                         }
@@ -206,7 +206,7 @@ namespace DTDR_Next.vm
                         }
 
                         //プリセット
-                        if (_FunctionKeyList[i].Preset == 1)
+                        if (_FunctionKeyList[i].Preset == (int)PresetType.PRESET)
                         {
                             tmpFunc.audio.file.src = "preset";
                         }
@@ -232,7 +232,7 @@ namespace DTDR_Next.vm
                         //プレイリスト番号
                         tmpFunc.audio.playlist.id = _FunctionKeyList[i].PlayNo.ToString();
                         //ランダム
-                        if (_FunctionKeyList[i].Shuffle == 0)
+                        if (_FunctionKeyList[i].Shuffle == (int)ShuffleType.NORMAL)
                         {
                             tmpFunc.audio.playlist.shuffle = "false";
                         }
@@ -402,7 +402,7 @@ namespace DTDR_Next.vm
             for (Int32 i = 0; i < 48; i++)
             {
                 //制御入力内容が「制御出力」で出力が全てのチェックがない場合
-                if (_CtrlInputList[i].InputType == 4 &&
+                if (_CtrlInputList[i].InputType == (int)INPUT_SELECT.INPUT_CTRL &&
                     _CtrlInputList[i].OutputTerminal01 == 0 && _CtrlInputList[i].OutputTerminal02 == 0 &&
                     _CtrlInputList[i].OutputTerminal03 == 0 && _CtrlInputList[i].OutputTerminal04 == 0 &&
                     _CtrlInputList[i].OutputTerminal05 == 0 && _CtrlInputList[i].OutputTerminal06 == 0 &&
@@ -425,9 +425,9 @@ namespace DTDR_Next.vm
                     return false;
                 }
                 //制御入力内容アナウンス、BGM、チャイム出力の場合、ともにOffであれば
-                else if ((_CtrlInputList[i].InputType == 1 ||
-                         _CtrlInputList[i].InputType == 2 ||
-                         _CtrlInputList[i].InputType == 3) &&
+                else if ((_CtrlInputList[i].InputType == (int)INPUT_SELECT.INPUT_CHIME ||
+                         _CtrlInputList[i].InputType == (int)INPUT_SELECT.INPUT_ANNOUNCE ||
+                         _CtrlInputList[i].InputType == (int)INPUT_SELECT.INPUT_BGM) &&
                          (!_CtrlInputList[i].OutputAudio1ch &&
                          !_CtrlInputList[i].OutputAudio2ch))
                 {
