@@ -232,7 +232,7 @@ namespace DTDR_Next.model
                     // internallist is.
                     if (step.SrcFolder == 0)
                     {
-                        if (step.Preset == 1)
+                        if (step.Preset == (int)PresetType.PRESET)
                         {
                             filelist = AudioFileViewModel.Instance.InternalPresetChimeList;
                         }
@@ -261,7 +261,7 @@ namespace DTDR_Next.model
                 {
                     if (step.SrcFolder == 0)
                     {
-                        if (step.Preset == 1)
+                        if (step.Preset == (int)PresetType.PRESET)
                         {
                             filelist = AudioFileViewModel.Instance.InternalPresetAnnounceList;
                         }
@@ -290,7 +290,7 @@ namespace DTDR_Next.model
                 {
                     if (step.SrcFolder == 0)
                     {
-                        if (step.Preset == 1)
+                        if (step.Preset == (int)PresetType.PRESET)
                         {
                             filelist = AudioFileViewModel.Instance.InternalPresetBgmList;
                         }

@@ -168,9 +168,9 @@ namespace DTDR_Next.vm
             {
                 // Input types 1–3 carry audio. Any other type except Pattern keeps its earlier
                 // TmpPlayName but is still sorted by unit.
-                if (func.InputType == 1 || func.InputType == 2 || func.InputType == 3)
+                if (func.InputType == (int)INPUT_SELECT.INPUT_CHIME || func.InputType == (int)INPUT_SELECT.INPUT_ANNOUNCE || func.InputType == (int)INPUT_SELECT.INPUT_BGM)
                 {
-                    if (func.UsePlaylist == 0)
+                    if (func.UsePlaylist == (int)UsePlayListType.USE_FILE)
                     {
                         // The file type passed on is one below the input type, so input type 1
                         // looks up file type 0.

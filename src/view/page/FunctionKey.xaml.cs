@@ -263,15 +263,15 @@ namespace DTDR_Next.view.page
                 // commits, only when UsePlaylist is not yet 0, so it can run before the fields
                 // below are reset.
                 SelectFileRBtn.IsChecked = true;
-                tempFunc.UsePlaylist = 0;
+                tempFunc.UsePlaylist = (int)UsePlayListType.USE_FILE;
                 tempFunc.Volume = 8;
                 tempFunc.Priority = 0;
                 tempFunc.PlayNo = 0;
                 tempFunc.PlayTime = 1;
-                tempFunc.Shuffle = 0;
+                tempFunc.Shuffle = (int)ShuffleType.NORMAL;
                 tempFunc.SyncTime = 0;
-                tempFunc.FileFolder = 0;
-                tempFunc.Preset = 1;
+                tempFunc.FileFolder = (int)FileFolderType.INTERNAL;
+                tempFunc.Preset = (int)PresetType.PRESET;
                 // Output, FileLength and FileCh are carried over from the stored slot rather than
                 // reset.
                 tempFunc.Output = FunctionList[SelectFuncNo].Output;
@@ -456,7 +456,7 @@ namespace DTDR_Next.view.page
             tempFunc.TmpPlayName = FunctionList[SelectFuncNo].TmpPlayName;
 
             // ファイル/プレイリスト選択
-            if (tempFunc.UsePlaylist == 1)
+            if (tempFunc.UsePlaylist == (int)UsePlayListType.USE_LIST)
             {
                 // UsePlaylist is copied before the radio is checked, so Playlist_Checked sees it
                 // already at 1 and does nothing. If the order were swapped, the handler would zero
@@ -494,7 +494,7 @@ namespace DTDR_Next.view.page
         private void LoadAudioCtrlBtn()
         {
             // 機能対象か
-            if (tempFunc.Type == 0 || tempFunc.Type == 2 || tempFunc.Type == 1)
+            if (tempFunc.Type == (int)FUNC_TYPE.FUNC_CHIME || tempFunc.Type == (int)FUNC_TYPE.FUNC_BGM || tempFunc.Type == (int)FUNC_TYPE.FUNC_ANNOUNCE)
             {
                 // Only types 0 to 2 show their stored terminal states.
                 OutputBtnColor(tempFunc.OutputTerminal01, CtrlOutBtn01);
@@ -577,18 +577,18 @@ namespace DTDR_Next.view.page
         {
             int BkType = tempFunc.Type;
 
-            if (BgmBtn1.IsChecked == true) { tempFunc.Type = 2; }
-            else if (ChimeBtn1.IsChecked == true) { tempFunc.Type = 0; }
-            else if (AnaBtn1.IsChecked == true) { tempFunc.Type = 1; }
-            else if (CtrloutBtn1.IsChecked == true) { tempFunc.Type = 3; }
-            else if (PtnBtn1.IsChecked == true) { tempFunc.Type = 4; }
-            else if (StopBtn1.IsChecked == true) { tempFunc.Type = 5; }
+            if (BgmBtn1.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_BGM; }
+            else if (ChimeBtn1.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_CHIME; }
+            else if (AnaBtn1.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_ANNOUNCE; }
+            else if (CtrloutBtn1.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_CTRL; }
+            else if (PtnBtn1.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_PATTERN; }
+            else if (StopBtn1.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_STOP; }
 
             // Moving into an audio type turns on both audio channels, so the at-least-one-channel
             // check passes. Moving between two audio types keeps the channels as they were.
             if (BkType != tempFunc.Type)
             {
-                if (tempFunc.Type == 2 || tempFunc.Type == 0 || tempFunc.Type == 1)
+                if (tempFunc.Type == (int)FUNC_TYPE.FUNC_BGM || tempFunc.Type == (int)FUNC_TYPE.FUNC_CHIME || tempFunc.Type == (int)FUNC_TYPE.FUNC_ANNOUNCE)
                 {
                     tempFunc.OutputAudio1ch = true; 
                     tempFunc.OutputAudio2ch = true;
@@ -604,16 +604,16 @@ namespace DTDR_Next.view.page
         {
             int BkType = tempFunc.Type;
 
-            if (BgmBtn2.IsChecked == true) { tempFunc.Type = 2; }
-            else if (ChimeBtn2.IsChecked == true) { tempFunc.Type = 0; }
-            else if (AnaBtn2.IsChecked == true) { tempFunc.Type = 1; }
-            else if (CtrloutBtn2.IsChecked == true) { tempFunc.Type = 3; }
-            else if (PtnBtn2.IsChecked == true) { tempFunc.Type = 4; }
-            else if (StopBtn2.IsChecked == true) { tempFunc.Type = 5; }
+            if (BgmBtn2.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_BGM; }
+            else if (ChimeBtn2.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_CHIME; }
+            else if (AnaBtn2.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_ANNOUNCE; }
+            else if (CtrloutBtn2.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_CTRL; }
+            else if (PtnBtn2.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_PATTERN; }
+            else if (StopBtn2.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_STOP; }
 
             if (BkType != tempFunc.Type)
             {
-                if (tempFunc.Type == 2 || tempFunc.Type == 0 || tempFunc.Type == 1)
+                if (tempFunc.Type == (int)FUNC_TYPE.FUNC_BGM || tempFunc.Type == (int)FUNC_TYPE.FUNC_CHIME || tempFunc.Type == (int)FUNC_TYPE.FUNC_ANNOUNCE)
                 {
                     tempFunc.OutputAudio1ch = true;
                     tempFunc.OutputAudio2ch = true;
@@ -628,16 +628,16 @@ namespace DTDR_Next.view.page
         {
             int BkType = tempFunc.Type;
 
-            if (BgmBtn3.IsChecked == true) { tempFunc.Type = 2; }
-            else if (ChimeBtn3.IsChecked == true) { tempFunc.Type = 0; }
-            else if (AnaBtn3.IsChecked == true) { tempFunc.Type = 1; }
-            else if (CtrloutBtn3.IsChecked == true) { tempFunc.Type = 3; }
-            else if (PtnBtn3.IsChecked == true) { tempFunc.Type = 4; }
-            else if (StopBtn3.IsChecked == true) { tempFunc.Type = 5; }
+            if (BgmBtn3.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_BGM; }
+            else if (ChimeBtn3.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_CHIME; }
+            else if (AnaBtn3.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_ANNOUNCE; }
+            else if (CtrloutBtn3.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_CTRL; }
+            else if (PtnBtn3.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_PATTERN; }
+            else if (StopBtn3.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_STOP; }
 
             if (BkType != tempFunc.Type)
             {
-                if (tempFunc.Type == 2 || tempFunc.Type == 0 || tempFunc.Type == 1)
+                if (tempFunc.Type == (int)FUNC_TYPE.FUNC_BGM || tempFunc.Type == (int)FUNC_TYPE.FUNC_CHIME || tempFunc.Type == (int)FUNC_TYPE.FUNC_ANNOUNCE)
                 {
                     tempFunc.OutputAudio1ch = true;
                     tempFunc.OutputAudio2ch = true;
@@ -652,16 +652,16 @@ namespace DTDR_Next.view.page
         {
             int BkType = tempFunc.Type;
 
-            if (BgmBtn4.IsChecked == true) { tempFunc.Type = 2; }
-            else if (ChimeBtn4.IsChecked == true) { tempFunc.Type = 0; }
-            else if (AnaBtn4.IsChecked == true) { tempFunc.Type = 1; }
-            else if (CtrloutBtn4.IsChecked == true) { tempFunc.Type = 3; }
-            else if (PtnBtn4.IsChecked == true) { tempFunc.Type = 4; }
-            else if (StopBtn4.IsChecked == true) { tempFunc.Type = 5; }
+            if (BgmBtn4.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_BGM; }
+            else if (ChimeBtn4.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_CHIME; }
+            else if (AnaBtn4.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_ANNOUNCE; }
+            else if (CtrloutBtn4.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_CTRL; }
+            else if (PtnBtn4.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_PATTERN; }
+            else if (StopBtn4.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_STOP; }
 
             if (BkType != tempFunc.Type)
             {
-                if (tempFunc.Type == 2 || tempFunc.Type == 0 || tempFunc.Type == 1)
+                if (tempFunc.Type == (int)FUNC_TYPE.FUNC_BGM || tempFunc.Type == (int)FUNC_TYPE.FUNC_CHIME || tempFunc.Type == (int)FUNC_TYPE.FUNC_ANNOUNCE)
                 {
                     tempFunc.OutputAudio1ch = true;
                     tempFunc.OutputAudio2ch = true;
@@ -676,16 +676,16 @@ namespace DTDR_Next.view.page
         {
             int BkType = tempFunc.Type;
 
-            if (BgmBtn5.IsChecked == true) { tempFunc.Type = 2; }
-            else if (ChimeBtn5.IsChecked == true) { tempFunc.Type = 0; }
-            else if (AnaBtn5.IsChecked == true) { tempFunc.Type = 1; }
-            else if (CtrloutBtn5.IsChecked == true) { tempFunc.Type = 3; }
-            else if (PtnBtn5.IsChecked == true) { tempFunc.Type = 4; }
-            else if (StopBtn5.IsChecked == true) { tempFunc.Type = 5; }
+            if (BgmBtn5.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_BGM; }
+            else if (ChimeBtn5.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_CHIME; }
+            else if (AnaBtn5.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_ANNOUNCE; }
+            else if (CtrloutBtn5.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_CTRL; }
+            else if (PtnBtn5.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_PATTERN; }
+            else if (StopBtn5.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_STOP; }
 
             if (BkType != tempFunc.Type)
             {
-                if (tempFunc.Type == 2 || tempFunc.Type == 0 || tempFunc.Type == 1)
+                if (tempFunc.Type == (int)FUNC_TYPE.FUNC_BGM || tempFunc.Type == (int)FUNC_TYPE.FUNC_CHIME || tempFunc.Type == (int)FUNC_TYPE.FUNC_ANNOUNCE)
                 {
                     tempFunc.OutputAudio1ch = true;
                     tempFunc.OutputAudio2ch = true;
@@ -700,16 +700,16 @@ namespace DTDR_Next.view.page
         {
             int BkType = tempFunc.Type;
 
-            if (BgmBtn6.IsChecked == true) { tempFunc.Type = 2; }
-            else if (ChimeBtn6.IsChecked == true) { tempFunc.Type = 0; }
-            else if (AnaBtn6.IsChecked == true) { tempFunc.Type = 1; }
-            else if (CtrloutBtn6.IsChecked == true) { tempFunc.Type = 3; }
-            else if (PtnBtn6.IsChecked == true) { tempFunc.Type = 4; }
-            else if (StopBtn6.IsChecked == true) { tempFunc.Type = 5; }
+            if (BgmBtn6.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_BGM; }
+            else if (ChimeBtn6.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_CHIME; }
+            else if (AnaBtn6.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_ANNOUNCE; }
+            else if (CtrloutBtn6.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_CTRL; }
+            else if (PtnBtn6.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_PATTERN; }
+            else if (StopBtn6.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_STOP; }
 
             if (BkType != tempFunc.Type)
             {
-                if (tempFunc.Type == 2 || tempFunc.Type == 0 || tempFunc.Type == 1)
+                if (tempFunc.Type == (int)FUNC_TYPE.FUNC_BGM || tempFunc.Type == (int)FUNC_TYPE.FUNC_CHIME || tempFunc.Type == (int)FUNC_TYPE.FUNC_ANNOUNCE)
                 {
                     tempFunc.OutputAudio1ch = true;
                     tempFunc.OutputAudio2ch = true;
@@ -724,16 +724,16 @@ namespace DTDR_Next.view.page
         {
             int BkType = tempFunc.Type;
 
-            if (BgmBtn7.IsChecked == true) { tempFunc.Type = 2; }
-            else if (ChimeBtn7.IsChecked == true) { tempFunc.Type = 0; }
-            else if (AnaBtn7.IsChecked == true) { tempFunc.Type = 1; }
-            else if (CtrloutBtn7.IsChecked == true) { tempFunc.Type = 3; }
-            else if (PtnBtn7.IsChecked == true) { tempFunc.Type = 4; }
-            else if (StopBtn7.IsChecked == true) { tempFunc.Type = 5; }
+            if (BgmBtn7.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_BGM; }
+            else if (ChimeBtn7.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_CHIME; }
+            else if (AnaBtn7.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_ANNOUNCE; }
+            else if (CtrloutBtn7.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_CTRL; }
+            else if (PtnBtn7.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_PATTERN; }
+            else if (StopBtn7.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_STOP; }
 
             if (BkType != tempFunc.Type)
             {
-                if (tempFunc.Type == 2 || tempFunc.Type == 0 || tempFunc.Type == 1)
+                if (tempFunc.Type == (int)FUNC_TYPE.FUNC_BGM || tempFunc.Type == (int)FUNC_TYPE.FUNC_CHIME || tempFunc.Type == (int)FUNC_TYPE.FUNC_ANNOUNCE)
                 {
                     tempFunc.OutputAudio1ch = true;
                     tempFunc.OutputAudio2ch = true;
@@ -748,16 +748,16 @@ namespace DTDR_Next.view.page
         {
             int BkType = tempFunc.Type;
 
-            if (BgmBtn8.IsChecked == true) { tempFunc.Type = 2; }
-            else if (ChimeBtn8.IsChecked == true) { tempFunc.Type = 0; }
-            else if (AnaBtn8.IsChecked == true) { tempFunc.Type = 1; }
-            else if (CtrloutBtn8.IsChecked == true) { tempFunc.Type = 3; }
-            else if (PtnBtn8.IsChecked == true) { tempFunc.Type = 4; }
-            else if (StopBtn8.IsChecked == true) { tempFunc.Type = 5; }
+            if (BgmBtn8.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_BGM; }
+            else if (ChimeBtn8.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_CHIME; }
+            else if (AnaBtn8.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_ANNOUNCE; }
+            else if (CtrloutBtn8.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_CTRL; }
+            else if (PtnBtn8.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_PATTERN; }
+            else if (StopBtn8.IsChecked == true) { tempFunc.Type = (int)FUNC_TYPE.FUNC_STOP; }
 
             if (BkType != tempFunc.Type)
             {
-                if (tempFunc.Type == 2 || tempFunc.Type == 0 || tempFunc.Type == 1)
+                if (tempFunc.Type == (int)FUNC_TYPE.FUNC_BGM || tempFunc.Type == (int)FUNC_TYPE.FUNC_CHIME || tempFunc.Type == (int)FUNC_TYPE.FUNC_ANNOUNCE)
                 {
                     tempFunc.OutputAudio1ch = true;
                     tempFunc.OutputAudio2ch = true;
@@ -805,15 +805,15 @@ namespace DTDR_Next.view.page
         /// </summary>
         private void LoadFuncParam(int no)
         {
-            if (FunctionList[no].Type == 6)
+            if (FunctionList[no].Type == (int)FUNC_TYPE.FUNC_NONE)
             {
                 FunctionList[no].FuncParam = "";
             }
-            else if (FunctionList[no].Type == 5)
+            else if (FunctionList[no].Type == (int)FUNC_TYPE.FUNC_STOP)
             {
                 FunctionList[no].FuncParam = "スケジュール停止";
             }
-            else if(FunctionList[no].Type == 4)
+            else if(FunctionList[no].Type == (int)FUNC_TYPE.FUNC_PATTERN)
             {
                 // Pattern types keep the name in TmpPlayName as well as in the summary.
                 var data = _MainVM.GetPatternName(FunctionList[no].PlayNo);
@@ -821,9 +821,9 @@ namespace DTDR_Next.view.page
                 FunctionList[no].TmpPlayName = _MainVM.GetPatternName(FunctionList[no].PlayNo);
 
             }
-            else if (FunctionList[no].Type == 0 || FunctionList[no].Type == 1 || FunctionList[no].Type == 2)
+            else if (FunctionList[no].Type == (int)FUNC_TYPE.FUNC_CHIME || FunctionList[no].Type == (int)FUNC_TYPE.FUNC_ANNOUNCE || FunctionList[no].Type == (int)FUNC_TYPE.FUNC_BGM)
             {
-                if (FunctionList[no].UsePlaylist == 1)
+                if (FunctionList[no].UsePlaylist == (int)UsePlayListType.USE_LIST)
                 {
                     FunctionList[no].FuncParam = _MainVM.GetPLaylistName(FunctionList[no].Type, FunctionList[no].PlayNo);
                 }
@@ -843,7 +843,7 @@ namespace DTDR_Next.view.page
                     }
                 }
             }
-            else if (FunctionList[no].Type == 3)
+            else if (FunctionList[no].Type == (int)FUNC_TYPE.FUNC_CTRL)
             {
                 // 制御出力
                 int output = 0;
@@ -1102,7 +1102,7 @@ namespace DTDR_Next.view.page
             if (select)
             {
                 // 音源関係？
-                if (tempFunc.Type == 0 || tempFunc.Type == 1 || tempFunc.Type == 2)
+                if (tempFunc.Type == (int)FUNC_TYPE.FUNC_CHIME || tempFunc.Type == (int)FUNC_TYPE.FUNC_ANNOUNCE || tempFunc.Type == (int)FUNC_TYPE.FUNC_BGM)
                 {
                     // 有効な出力ポートがあるか？
                     if (tempFunc.OutputAudio1ch == false && tempFunc.OutputAudio2ch == false)
@@ -1242,7 +1242,7 @@ namespace DTDR_Next.view.page
         /// </summary>
         private void DelFunc1Btn_Click(object sender, RoutedEventArgs e)
         {
-            if(FunctionList[0].Type != 6)
+            if(FunctionList[0].Type != (int)FUNC_TYPE.FUNC_NONE)
             {
                 _MainVM.ChangeKeyFlg = true;
             }
@@ -1256,7 +1256,7 @@ namespace DTDR_Next.view.page
                 {
                     // Type 6 and the default name are exactly what InitName and the "none" combo
                     // entry use for an empty slot.
-                    FunctionList[0].Type = 6;
+                    FunctionList[0].Type = (int)FUNC_TYPE.FUNC_NONE;
                     FunctionList[0].Name = "機能ボタン1";
                     FunctionList[0].FuncParam = "";
                     // The editor closes even when a different slot was deleted, so nothing remains
@@ -1267,7 +1267,7 @@ namespace DTDR_Next.view.page
             }
             else
             {
-                FunctionList[0].Type = 6;
+                FunctionList[0].Type = (int)FUNC_TYPE.FUNC_NONE;
                 FunctionList[0].Name = "機能ボタン1";
                 FunctionList[0].FuncParam = "";
                 SelectFuncNo = -1;
@@ -1276,7 +1276,7 @@ namespace DTDR_Next.view.page
         }
         private void DelFunc2Btn_Click(object sender, RoutedEventArgs e)
         {
-            if (FunctionList[1].Type != 6)
+            if (FunctionList[1].Type != (int)FUNC_TYPE.FUNC_NONE)
             {
                 _MainVM.ChangeKeyFlg = true;
             }
@@ -1286,7 +1286,7 @@ namespace DTDR_Next.view.page
                 // 別機能ボタンを編集後選択した場合ここを通る
                 if (SaveFuncBtn_Click(true, true) == 0)
                 {
-                    FunctionList[1].Type = 6;
+                    FunctionList[1].Type = (int)FUNC_TYPE.FUNC_NONE;
                     FunctionList[1].Name = "機能ボタン2";
                     FunctionList[1].FuncParam = "";
                     SelectFuncNo = -1;
@@ -1295,7 +1295,7 @@ namespace DTDR_Next.view.page
             }
             else
             {
-                FunctionList[1].Type = 6;
+                FunctionList[1].Type = (int)FUNC_TYPE.FUNC_NONE;
                 FunctionList[1].Name = "機能ボタン2";
                 FunctionList[1].FuncParam = "";
                 SelectFuncNo = -1;
@@ -1304,7 +1304,7 @@ namespace DTDR_Next.view.page
         }
         private void DelFunc3Btn_Click(object sender, RoutedEventArgs e)
         {
-            if (FunctionList[2].Type != 6)
+            if (FunctionList[2].Type != (int)FUNC_TYPE.FUNC_NONE)
             {
                 _MainVM.ChangeKeyFlg = true;
             }
@@ -1314,7 +1314,7 @@ namespace DTDR_Next.view.page
                 // 別機能ボタンを編集後選択した場合ここを通る
                 if (SaveFuncBtn_Click(true, true) == 0)
                 {
-                    FunctionList[2].Type = 6;
+                    FunctionList[2].Type = (int)FUNC_TYPE.FUNC_NONE;
                     FunctionList[2].Name = "機能ボタン3";
                     FunctionList[2].FuncParam = "";
                     SelectFuncNo = -1;
@@ -1323,7 +1323,7 @@ namespace DTDR_Next.view.page
             }
             else
             {
-                FunctionList[2].Type = 6;
+                FunctionList[2].Type = (int)FUNC_TYPE.FUNC_NONE;
                 FunctionList[2].Name = "機能ボタン3";
                 FunctionList[2].FuncParam = "";
                 SelectFuncNo = -1;
@@ -1332,7 +1332,7 @@ namespace DTDR_Next.view.page
         }
         private void DelFunc4Btn_Click(object sender, RoutedEventArgs e)
         {
-            if (FunctionList[3].Type != 6)
+            if (FunctionList[3].Type != (int)FUNC_TYPE.FUNC_NONE)
             {
                 _MainVM.ChangeKeyFlg = true;
             }
@@ -1342,7 +1342,7 @@ namespace DTDR_Next.view.page
                 // 別機能ボタンを編集後選択した場合ここを通る
                 if (SaveFuncBtn_Click(true, true) == 0)
                 {
-                    FunctionList[3].Type = 6;
+                    FunctionList[3].Type = (int)FUNC_TYPE.FUNC_NONE;
                     FunctionList[3].Name = "機能ボタン4";
                     FunctionList[3].FuncParam = "";
                     SelectFuncNo = -1;
@@ -1351,7 +1351,7 @@ namespace DTDR_Next.view.page
             }
             else
             {
-                FunctionList[3].Type = 6;
+                FunctionList[3].Type = (int)FUNC_TYPE.FUNC_NONE;
                 FunctionList[3].Name = "機能ボタン4";
                 FunctionList[3].FuncParam = "";
                 SelectFuncNo = -1;
@@ -1360,7 +1360,7 @@ namespace DTDR_Next.view.page
         }
         private void DelFunc5Btn_Click(object sender, RoutedEventArgs e)
         {
-            if (FunctionList[4].Type != 6)
+            if (FunctionList[4].Type != (int)FUNC_TYPE.FUNC_NONE)
             {
                 _MainVM.ChangeKeyFlg = true;
             }
@@ -1370,7 +1370,7 @@ namespace DTDR_Next.view.page
                 // 別機能ボタンを編集後選択した場合ここを通る
                 if (SaveFuncBtn_Click(true, true) == 0)
                 {
-                    FunctionList[4].Type = 6;
+                    FunctionList[4].Type = (int)FUNC_TYPE.FUNC_NONE;
                     FunctionList[4].Name = "機能ボタン5";
                     FunctionList[4].FuncParam = "";
                     SelectFuncNo = -1;
@@ -1379,7 +1379,7 @@ namespace DTDR_Next.view.page
             }
             else
             {
-                FunctionList[4].Type = 6;
+                FunctionList[4].Type = (int)FUNC_TYPE.FUNC_NONE;
                 FunctionList[4].Name = "機能ボタン5";
                 FunctionList[4].FuncParam = "";
                 SelectFuncNo = -1;
@@ -1388,7 +1388,7 @@ namespace DTDR_Next.view.page
         }
         private void DelFunc6Btn_Click(object sender, RoutedEventArgs e)
         {
-            if (FunctionList[5].Type != 6)
+            if (FunctionList[5].Type != (int)FUNC_TYPE.FUNC_NONE)
             {
                 _MainVM.ChangeKeyFlg = true;
             }
@@ -1398,7 +1398,7 @@ namespace DTDR_Next.view.page
                 // 別機能ボタンを編集後選択した場合ここを通る
                 if (SaveFuncBtn_Click(true, true) == 0)
                 {
-                    FunctionList[5].Type = 6;
+                    FunctionList[5].Type = (int)FUNC_TYPE.FUNC_NONE;
                     FunctionList[5].Name = "機能ボタン6";
                     FunctionList[5].FuncParam = "";
                     SelectFuncNo = -1;
@@ -1407,7 +1407,7 @@ namespace DTDR_Next.view.page
             }
             else
             {
-                FunctionList[5].Type = 6;
+                FunctionList[5].Type = (int)FUNC_TYPE.FUNC_NONE;
                 FunctionList[5].Name = "機能ボタン6";
                 FunctionList[5].FuncParam = "";
                 SelectFuncNo = -1;
@@ -1416,7 +1416,7 @@ namespace DTDR_Next.view.page
         }
         private void DelFunc7Btn_Click(object sender, RoutedEventArgs e)
         {
-            if (FunctionList[6].Type != 6)
+            if (FunctionList[6].Type != (int)FUNC_TYPE.FUNC_NONE)
             {
                 _MainVM.ChangeKeyFlg = true;
             }
@@ -1426,7 +1426,7 @@ namespace DTDR_Next.view.page
                 // 別機能ボタンを編集後選択した場合ここを通る
                 if (SaveFuncBtn_Click(true, true) == 0)
                 {
-                    FunctionList[6].Type = 6;
+                    FunctionList[6].Type = (int)FUNC_TYPE.FUNC_NONE;
                     FunctionList[6].Name = "機能ボタン7";
                     FunctionList[6].FuncParam = "";
                     SelectFuncNo = -1;
@@ -1435,7 +1435,7 @@ namespace DTDR_Next.view.page
             }
             else
             {
-                FunctionList[6].Type = 6;
+                FunctionList[6].Type = (int)FUNC_TYPE.FUNC_NONE;
                 FunctionList[6].Name = "機能ボタン7";
                 FunctionList[6].FuncParam = "";
                 SelectFuncNo = -1;
@@ -1444,7 +1444,7 @@ namespace DTDR_Next.view.page
         }
         private void DelFunc8Btn_Click(object sender, RoutedEventArgs e)
         {
-            if (FunctionList[7].Type != 6)
+            if (FunctionList[7].Type != (int)FUNC_TYPE.FUNC_NONE)
             {
                 _MainVM.ChangeKeyFlg = true;
             }
@@ -1454,7 +1454,7 @@ namespace DTDR_Next.view.page
                 // 別機能ボタンを編集後選択した場合ここを通る
                 if (SaveFuncBtn_Click(true, true) == 0)
                 {
-                    FunctionList[7].Type = 6;
+                    FunctionList[7].Type = (int)FUNC_TYPE.FUNC_NONE;
                     FunctionList[7].Name = "機能ボタン8";
                     FunctionList[7].FuncParam = "";
                     SelectFuncNo = -1;
@@ -1463,7 +1463,7 @@ namespace DTDR_Next.view.page
             }
             else
             {
-                FunctionList[7].Type = 6;
+                FunctionList[7].Type = (int)FUNC_TYPE.FUNC_NONE;
                 FunctionList[7].Name = "機能ボタン8";
                 FunctionList[7].FuncParam = "";
                 SelectFuncNo = -1;
@@ -1674,9 +1674,9 @@ namespace DTDR_Next.view.page
             {
                 // The guard makes re-checking the current mode harmless, which the copy-in code
                 // depends on.
-                if (tempFunc.UsePlaylist != 0)
+                if (tempFunc.UsePlaylist != (int)UsePlayListType.USE_FILE)
                 {
-                    tempFunc.UsePlaylist = 0;
+                    tempFunc.UsePlaylist = (int)UsePlayListType.USE_FILE;
                     // PlayNo counts files in one mode and playlists in the other, so it is cleared
                     // on a switch, and the audio check then requires a new choice.
                     tempFunc.PlayNo = 0;
@@ -1694,9 +1694,9 @@ namespace DTDR_Next.view.page
         {
             if (tempFunc != null)
             {
-                if (tempFunc.UsePlaylist != 1)
+                if (tempFunc.UsePlaylist != (int)UsePlayListType.USE_LIST)
                 {
-                    tempFunc.UsePlaylist = 1;
+                    tempFunc.UsePlaylist = (int)UsePlayListType.USE_LIST;
                     tempFunc.PlayNo = 0;
                     PlayName = "";
                     PlayInfo = "";
@@ -2005,27 +2005,27 @@ namespace DTDR_Next.view.page
         {
             try
             {
-                if (FunctionList[0].Type == 0)
+                if (FunctionList[0].Type == (int)FUNC_TYPE.FUNC_CHIME)
                 {
                     ChimeBtn1.IsChecked = true;
                 }
-                else if (FunctionList[0].Type == 1)
+                else if (FunctionList[0].Type == (int)FUNC_TYPE.FUNC_ANNOUNCE)
                 {
                     AnaBtn1.IsChecked = true;
                 }
-                else if (FunctionList[0].Type == 2)
+                else if (FunctionList[0].Type == (int)FUNC_TYPE.FUNC_BGM)
                 {
                     BgmBtn1.IsChecked = true;
                 }
-                else if (FunctionList[0].Type == 4)
+                else if (FunctionList[0].Type == (int)FUNC_TYPE.FUNC_PATTERN)
                 {
                     PtnBtn1.IsChecked = true;
                 }
-                else if (FunctionList[0].Type == 3)
+                else if (FunctionList[0].Type == (int)FUNC_TYPE.FUNC_CTRL)
                 {
                     CtrloutBtn1.IsChecked = true;
                 }
-                else if (FunctionList[0].Type == 5)
+                else if (FunctionList[0].Type == (int)FUNC_TYPE.FUNC_STOP)
                 {
                     StopBtn1.IsChecked = true;
                 }
@@ -2057,27 +2057,27 @@ namespace DTDR_Next.view.page
         {
             try
             {
-                if (FunctionList[1].Type == 0)
+                if (FunctionList[1].Type == (int)FUNC_TYPE.FUNC_CHIME)
                 {
                     ChimeBtn2.IsChecked = true;
                 }
-                else if (FunctionList[1].Type == 1)
+                else if (FunctionList[1].Type == (int)FUNC_TYPE.FUNC_ANNOUNCE)
                 {
                     AnaBtn2.IsChecked = true;
                 }
-                else if (FunctionList[1].Type == 2)
+                else if (FunctionList[1].Type == (int)FUNC_TYPE.FUNC_BGM)
                 {
                     BgmBtn2.IsChecked = true;
                 }
-                else if (FunctionList[1].Type == 4)
+                else if (FunctionList[1].Type == (int)FUNC_TYPE.FUNC_PATTERN)
                 {
                     PtnBtn2.IsChecked = true;
                 }
-                else if (FunctionList[1].Type == 3)
+                else if (FunctionList[1].Type == (int)FUNC_TYPE.FUNC_CTRL)
                 {
                     CtrloutBtn2.IsChecked = true;
                 }
-                else if (FunctionList[1].Type == 5)
+                else if (FunctionList[1].Type == (int)FUNC_TYPE.FUNC_STOP)
                 {
                     StopBtn2.IsChecked = true;
                 }
@@ -2105,27 +2105,27 @@ namespace DTDR_Next.view.page
         {
             try
             {
-                if (FunctionList[2].Type == 0)
+                if (FunctionList[2].Type == (int)FUNC_TYPE.FUNC_CHIME)
                 {
                     ChimeBtn3.IsChecked = true;
                 }
-                else if (FunctionList[2].Type == 1)
+                else if (FunctionList[2].Type == (int)FUNC_TYPE.FUNC_ANNOUNCE)
                 {
                     AnaBtn3.IsChecked = true;
                 }
-                else if (FunctionList[2].Type == 2)
+                else if (FunctionList[2].Type == (int)FUNC_TYPE.FUNC_BGM)
                 {
                     BgmBtn3.IsChecked = true;
                 }
-                else if (FunctionList[2].Type == 4)
+                else if (FunctionList[2].Type == (int)FUNC_TYPE.FUNC_PATTERN)
                 {
                     PtnBtn3.IsChecked = true;
                 }
-                else if (FunctionList[2].Type == 3)
+                else if (FunctionList[2].Type == (int)FUNC_TYPE.FUNC_CTRL)
                 {
                     CtrloutBtn3.IsChecked = true;
                 }
-                else if (FunctionList[2].Type == 5)
+                else if (FunctionList[2].Type == (int)FUNC_TYPE.FUNC_STOP)
                 {
                     StopBtn3.IsChecked = true;
                 }
@@ -2153,27 +2153,27 @@ namespace DTDR_Next.view.page
         {
             try
             {
-                if (FunctionList[3].Type == 0)
+                if (FunctionList[3].Type == (int)FUNC_TYPE.FUNC_CHIME)
                 {
                     ChimeBtn4.IsChecked = true;
                 }
-                else if (FunctionList[3].Type == 1)
+                else if (FunctionList[3].Type == (int)FUNC_TYPE.FUNC_ANNOUNCE)
                 {
                     AnaBtn4.IsChecked = true;
                 }
-                else if (FunctionList[3].Type == 2)
+                else if (FunctionList[3].Type == (int)FUNC_TYPE.FUNC_BGM)
                 {
                     BgmBtn4.IsChecked = true;
                 }
-                else if (FunctionList[3].Type == 4)
+                else if (FunctionList[3].Type == (int)FUNC_TYPE.FUNC_PATTERN)
                 {
                     PtnBtn4.IsChecked = true;
                 }
-                else if (FunctionList[3].Type == 3)
+                else if (FunctionList[3].Type == (int)FUNC_TYPE.FUNC_CTRL)
                 {
                     CtrloutBtn4.IsChecked = true;
                 }
-                else if (FunctionList[3].Type == 5)
+                else if (FunctionList[3].Type == (int)FUNC_TYPE.FUNC_STOP)
                 {
                     StopBtn4.IsChecked = true;
                 }
@@ -2201,27 +2201,27 @@ namespace DTDR_Next.view.page
         {
             try
             {
-                if (FunctionList[4].Type == 0)
+                if (FunctionList[4].Type == (int)FUNC_TYPE.FUNC_CHIME)
                 {
                     ChimeBtn5.IsChecked = true;
                 }
-                else if (FunctionList[4].Type == 1)
+                else if (FunctionList[4].Type == (int)FUNC_TYPE.FUNC_ANNOUNCE)
                 {
                     AnaBtn5.IsChecked = true;
                 }
-                else if (FunctionList[4].Type == 2)
+                else if (FunctionList[4].Type == (int)FUNC_TYPE.FUNC_BGM)
                 {
                     BgmBtn5.IsChecked = true;
                 }
-                else if (FunctionList[4].Type == 4)
+                else if (FunctionList[4].Type == (int)FUNC_TYPE.FUNC_PATTERN)
                 {
                     PtnBtn5.IsChecked = true;
                 }
-                else if (FunctionList[4].Type == 3)
+                else if (FunctionList[4].Type == (int)FUNC_TYPE.FUNC_CTRL)
                 {
                     CtrloutBtn5.IsChecked = true;
                 }
-                else if (FunctionList[4].Type == 5)
+                else if (FunctionList[4].Type == (int)FUNC_TYPE.FUNC_STOP)
                 {
                     StopBtn5.IsChecked = true;
                 }
@@ -2249,27 +2249,27 @@ namespace DTDR_Next.view.page
         {
             try
             {
-                if (FunctionList[5].Type == 0)
+                if (FunctionList[5].Type == (int)FUNC_TYPE.FUNC_CHIME)
                 {
                     ChimeBtn6.IsChecked = true;
                 }
-                else if (FunctionList[5].Type == 1)
+                else if (FunctionList[5].Type == (int)FUNC_TYPE.FUNC_ANNOUNCE)
                 {
                     AnaBtn6.IsChecked = true;
                 }
-                else if (FunctionList[5].Type == 2)
+                else if (FunctionList[5].Type == (int)FUNC_TYPE.FUNC_BGM)
                 {
                     BgmBtn6.IsChecked = true;
                 }
-                else if (FunctionList[5].Type == 4)
+                else if (FunctionList[5].Type == (int)FUNC_TYPE.FUNC_PATTERN)
                 {
                     PtnBtn6.IsChecked = true;
                 }
-                else if (FunctionList[5].Type == 3)
+                else if (FunctionList[5].Type == (int)FUNC_TYPE.FUNC_CTRL)
                 {
                     CtrloutBtn6.IsChecked = true;
                 }
-                else if (FunctionList[5].Type == 5)
+                else if (FunctionList[5].Type == (int)FUNC_TYPE.FUNC_STOP)
                 {
                     StopBtn6.IsChecked = true;
                 }
@@ -2297,27 +2297,27 @@ namespace DTDR_Next.view.page
         {
             try
             {
-                if (FunctionList[6].Type == 0)
+                if (FunctionList[6].Type == (int)FUNC_TYPE.FUNC_CHIME)
                 {
                     ChimeBtn7.IsChecked = true;
                 }
-                else if (FunctionList[6].Type == 1)
+                else if (FunctionList[6].Type == (int)FUNC_TYPE.FUNC_ANNOUNCE)
                 {
                     AnaBtn7.IsChecked = true;
                 }
-                else if (FunctionList[6].Type == 2)
+                else if (FunctionList[6].Type == (int)FUNC_TYPE.FUNC_BGM)
                 {
                     BgmBtn7.IsChecked = true;
                 }
-                else if (FunctionList[6].Type == 4)
+                else if (FunctionList[6].Type == (int)FUNC_TYPE.FUNC_PATTERN)
                 {
                     PtnBtn7.IsChecked = true;
                 }
-                else if (FunctionList[6].Type == 3)
+                else if (FunctionList[6].Type == (int)FUNC_TYPE.FUNC_CTRL)
                 {
                     CtrloutBtn7.IsChecked = true;
                 }
-                else if (FunctionList[6].Type == 5)
+                else if (FunctionList[6].Type == (int)FUNC_TYPE.FUNC_STOP)
                 {
                     StopBtn7.IsChecked = true;
                 }
@@ -2345,27 +2345,27 @@ namespace DTDR_Next.view.page
         {
             try
             {
-                if (FunctionList[7].Type == 0)
+                if (FunctionList[7].Type == (int)FUNC_TYPE.FUNC_CHIME)
                 {
                     ChimeBtn8.IsChecked = true;
                 }
-                else if (FunctionList[7].Type == 1)
+                else if (FunctionList[7].Type == (int)FUNC_TYPE.FUNC_ANNOUNCE)
                 {
                     AnaBtn8.IsChecked = true;
                 }
-                else if (FunctionList[7].Type == 2)
+                else if (FunctionList[7].Type == (int)FUNC_TYPE.FUNC_BGM)
                 {
                     BgmBtn8.IsChecked = true;
                 }
-                else if (FunctionList[7].Type == 4)
+                else if (FunctionList[7].Type == (int)FUNC_TYPE.FUNC_PATTERN)
                 {
                     PtnBtn8.IsChecked = true;
                 }
-                else if (FunctionList[7].Type == 3)
+                else if (FunctionList[7].Type == (int)FUNC_TYPE.FUNC_CTRL)
                 {
                     CtrloutBtn8.IsChecked = true;
                 }
-                else if (FunctionList[7].Type == 5)
+                else if (FunctionList[7].Type == (int)FUNC_TYPE.FUNC_STOP)
                 {
                     StopBtn8.IsChecked = true;
                 }

@@ -256,7 +256,7 @@ namespace DTDR_Next.view.page
             // Column numbers follow the column order in the XAML. Moving a column there shifts
             // every index used in this class.
             gridCell = inputGrid.Columns[5].GetCellContent(item).Parent as DataGridCell;
-            if (item.InputType == 1 || item.InputType == 2 || item.InputType == 3)
+            if (item.InputType == (int)INPUT_SELECT.INPUT_CHIME || item.InputType == (int)INPUT_SELECT.INPUT_ANNOUNCE || item.InputType == (int)INPUT_SELECT.INPUT_BGM)
             {
                 // A PlayTime of 1 disables the interval cell, so an interval can only be edited
                 // for play lengths other than 1.
@@ -308,7 +308,7 @@ namespace DTDR_Next.view.page
             {
                 //コンボボックスの有効化・無効化
                 gridCell = inputGrid.Columns[2].GetCellContent(item).Parent as DataGridCell;
-                if (item.InputType == 1 || item.InputType == 2 || item.InputType == 3)
+                if (item.InputType == (int)INPUT_SELECT.INPUT_CHIME || item.InputType == (int)INPUT_SELECT.INPUT_ANNOUNCE || item.InputType == (int)INPUT_SELECT.INPUT_BGM)
                 {
                     //入力タイプ：DIGITALPLAYER,ANALOGPLAYER_STA,ANALOGPLAYER_LIST
                     gridCell.IsEnabled = true;
@@ -326,7 +326,7 @@ namespace DTDR_Next.view.page
                 }
                 //優先設定コンボボックス
                 gridCell = inputGrid.Columns[3].GetCellContent(item).Parent as DataGridCell;
-                if (item.InputType == 1 || item.InputType == 2 || item.InputType == 3 || item.InputType == 5)
+                if (item.InputType == (int)INPUT_SELECT.INPUT_CHIME || item.InputType == (int)INPUT_SELECT.INPUT_ANNOUNCE || item.InputType == (int)INPUT_SELECT.INPUT_BGM || item.InputType == (int)INPUT_SELECT.INPUT_PATTERN)
                     gridCell.IsEnabled = true;
                 else
                     gridCell.IsEnabled = false;
@@ -336,8 +336,8 @@ namespace DTDR_Next.view.page
                 if (combobox_4 != null)
                 {
                     //入力タイプが設定しうてい・音声以外・アナログ待機中再生・パターン再生・表示領域クリア設定
-                    if (item.InputType == 0 || item.InputType == 6 || item.InputType == 11 ||
-                         item.InputType == 4 || item.InputType == 7 || item.InputType == 8 || item.InputType == 10)
+                    if (item.InputType == (int)INPUT_SELECT.INPUT_NONE || item.InputType == (int)INPUT_SELECT.INPUT_STOP_AUDIO || item.InputType == (int)INPUT_SELECT.INPUT_MEM_CLEAR ||
+                         item.InputType == (int)INPUT_SELECT.INPUT_CTRL || item.InputType == (int)INPUT_SELECT.INPUT_STOP_CTRL || item.InputType == (int)INPUT_SELECT.INPUT_STOP_PATTERN || item.InputType == (int)INPUT_SELECT.INPUT_TIME_CORRECT)
                     {
                         item.PlayTime = 0;
                         gridCell.IsEnabled = false;
@@ -345,7 +345,7 @@ namespace DTDR_Next.view.page
                         combobox_4.SelectedValuePath = null;
                         combobox_4.ItemsSource = null;
                     }
-                    else if (item.InputType == 5 || item.InputType == 9)
+                    else if (item.InputType == (int)INPUT_SELECT.INPUT_PATTERN || item.InputType == (int)INPUT_SELECT.INPUT_STOP_SCHEDULE)
                     {
                         //入力タイプ：パターン再生・スケジュールパターン再生
                         combobox_4.DisplayMemberPath = "Type";
@@ -878,7 +878,7 @@ namespace DTDR_Next.view.page
             {
                 // Playback and pattern types get a default play length of 1 for pulse or 0 for
                 // level, and a volume of 8.
-                if (item.InputType == 1 || item.InputType == 2 || item.InputType == 3 || item.InputType == 5)
+                if (item.InputType == (int)INPUT_SELECT.INPUT_CHIME || item.InputType == (int)INPUT_SELECT.INPUT_ANNOUNCE || item.InputType == (int)INPUT_SELECT.INPUT_BGM || item.InputType == (int)INPUT_SELECT.INPUT_PATTERN)
                 {
                     if (InputSignal == 0)
                     {
@@ -892,7 +892,7 @@ namespace DTDR_Next.view.page
                 }
                 // Playback types start from the system-wide audio channel and control output
                 // defaults for all three units. Every other type starts with all outputs off.
-                if (item.InputType == 1 || item.InputType == 2 || item.InputType == 3)
+                if (item.InputType == (int)INPUT_SELECT.INPUT_CHIME || item.InputType == (int)INPUT_SELECT.INPUT_ANNOUNCE || item.InputType == (int)INPUT_SELECT.INPUT_BGM)
                 {
                     item.OutputAudio1ch = _MainVM.SystemData.AudioOut1ch;
                     item.OutputAudio2ch = _MainVM.SystemData.AudioOut2ch;
@@ -984,7 +984,7 @@ namespace DTDR_Next.view.page
             // Column 5 uses the same rule as GridCellDisplaySettingInterval, and the two must stay
             // in step.
             gridCell = inputGrid.Columns[5].GetCellContent(item).Parent as DataGridCell;
-            if (item.InputType == 1 || item.InputType == 2 || item.InputType == 3)
+            if (item.InputType == (int)INPUT_SELECT.INPUT_CHIME || item.InputType == (int)INPUT_SELECT.INPUT_ANNOUNCE || item.InputType == (int)INPUT_SELECT.INPUT_BGM)
             {
                 if (item.PlayTime != 1)
                     gridCell.IsEnabled = true;
@@ -1000,7 +1000,7 @@ namespace DTDR_Next.view.page
             // Column 6 chooses file or list as the play target. It is editable for playback types
             // only.
             gridCell = inputGrid.Columns[6].GetCellContent(item).Parent as DataGridCell;
-            if (item.InputType == 1 || item.InputType == 2 || item.InputType == 3)
+            if (item.InputType == (int)INPUT_SELECT.INPUT_CHIME || item.InputType == (int)INPUT_SELECT.INPUT_ANNOUNCE || item.InputType == (int)INPUT_SELECT.INPUT_BGM)
             {
                 //入力タイプがファイル再生・リスト再生・連続再生リスト再生
                 gridCell.IsEnabled = true;
@@ -1011,10 +1011,10 @@ namespace DTDR_Next.view.page
             }
             // Column 7 can only be edited when a playback type plays from a list (UsePlaylist 1).
             gridCell = inputGrid.Columns[7].GetCellContent(item).Parent as DataGridCell;
-            if (item.InputType == 1 || item.InputType == 2 || item.InputType == 3)
+            if (item.InputType == (int)INPUT_SELECT.INPUT_CHIME || item.InputType == (int)INPUT_SELECT.INPUT_ANNOUNCE || item.InputType == (int)INPUT_SELECT.INPUT_BGM)
             {
                 //入力タイプがファイル再生
-                if (item.UsePlaylist == 1)
+                if (item.UsePlaylist == (int)UsePlayListType.USE_LIST)
                 {
                     gridCell.IsEnabled = true;
                 }
@@ -1029,7 +1029,7 @@ namespace DTDR_Next.view.page
             }
             // Column 8 is the volume. Type 3 cannot set it.
             gridCell = inputGrid.Columns[8].GetCellContent(item).Parent as DataGridCell;
-            if (item.InputType == 1 || item.InputType == 2)
+            if (item.InputType == (int)INPUT_SELECT.INPUT_CHIME || item.InputType == (int)INPUT_SELECT.INPUT_ANNOUNCE)
             {
                 //入力タイプがファイル再生・リスト再生
                 gridCell.IsEnabled = true;
@@ -1042,7 +1042,7 @@ namespace DTDR_Next.view.page
             gridCell = inputGrid.Columns[9].GetCellContent(item).Parent as DataGridCell;
             DataGridCell gridCell10 = null;
             gridCell10 = inputGrid.Columns[10].GetCellContent(item).Parent as DataGridCell;
-            if (item.InputType == 1 || item.InputType == 2 || item.InputType == 3)
+            if (item.InputType == (int)INPUT_SELECT.INPUT_CHIME || item.InputType == (int)INPUT_SELECT.INPUT_ANNOUNCE || item.InputType == (int)INPUT_SELECT.INPUT_BGM)
             {
                 gridCell.IsEnabled = true;
                 gridCell10.IsEnabled = true;
@@ -1069,7 +1069,7 @@ namespace DTDR_Next.view.page
             Boolean execFlg = false;
             // Output terminals can be set for types 1 to 4 only. The other types have their
             // buttons greyed out on the background colour.
-            if (item.InputType == 1 || item.InputType == 2 || item.InputType == 3 || item.InputType == 4)
+            if (item.InputType == (int)INPUT_SELECT.INPUT_CHIME || item.InputType == (int)INPUT_SELECT.INPUT_ANNOUNCE || item.InputType == (int)INPUT_SELECT.INPUT_BGM || item.InputType == (int)INPUT_SELECT.INPUT_CTRL)
             {
                 execFlg = true;
             }
@@ -1446,11 +1446,11 @@ namespace DTDR_Next.view.page
             }
             if (fd != null)
             {
-                if (fd.InputType == 1 || fd.InputType == 2 || fd.InputType == 3)
+                if (fd.InputType == (int)INPUT_SELECT.INPUT_CHIME || fd.InputType == (int)INPUT_SELECT.INPUT_ANNOUNCE || fd.InputType == (int)INPUT_SELECT.INPUT_BGM)
                 {
                     //入力タイプが再生ファイル・再生リスト・連続再生リスト
                     Int32 type = fd.InputType - 1;  // 0: 音声ファイル, 1: 音声リスト
-                    if (fd.UsePlaylist == 0)
+                    if (fd.UsePlaylist == (int)UsePlayListType.USE_FILE)
                     {
                         SelectAudio audioWin = new SelectAudio(type, 0, 1, 1, false, false);
                         audioWin.Owner = _MainVM.MainOwner;
@@ -1475,7 +1475,7 @@ namespace DTDR_Next.view.page
                         int type2;
                         // The continuous list type (3) uses playlist category 2. Types 1 and 2
                         // both use category 0.
-                        if(fd.InputType == 3)
+                        if(fd.InputType == (int)INPUT_SELECT.INPUT_BGM)
                         {
                             type2 = 2;
                         }
@@ -1494,7 +1494,7 @@ namespace DTDR_Next.view.page
                         }
                     }
                 }
-                else if (fd.InputType == 5)
+                else if (fd.InputType == (int)INPUT_SELECT.INPUT_PATTERN)
                 {
                     //入力タイプがパターン再生
                     // パターンの選択
@@ -1724,7 +1724,7 @@ namespace DTDR_Next.view.page
                     // Each click steps the state. Playback types cycle through off, lit and
                     // blinking (0, 1, 2). Other types only switch between off and lit.
                     btnCnt[CtrlLn, btnLn] = btnCnt[CtrlLn, btnLn] + 1;
-                    if (item.InputType == 1 || item.InputType == 2 || item.InputType == 3)
+                    if (item.InputType == (int)INPUT_SELECT.INPUT_CHIME || item.InputType == (int)INPUT_SELECT.INPUT_ANNOUNCE || item.InputType == (int)INPUT_SELECT.INPUT_BGM)
                     {
                         if (btnCnt[CtrlLn, btnLn] == 3)
                         {
@@ -1954,7 +1954,7 @@ namespace DTDR_Next.view.page
                     {
                         // Only types 1 to 4 are coloured from btnCnt. Buttons of other rows keep
                         // the greyed look set in GridCellDisplaySetting.
-                        if (item.InputType == 1 || item.InputType == 2 || item.InputType == 3 || item.InputType == 4)
+                        if (item.InputType == (int)INPUT_SELECT.INPUT_CHIME || item.InputType == (int)INPUT_SELECT.INPUT_ANNOUNCE || item.InputType == (int)INPUT_SELECT.INPUT_BGM || item.InputType == (int)INPUT_SELECT.INPUT_CTRL)
                         {
                             int CtrlLn = unit * 16 + cnt + plus * 48;       //項目総数込みの計算
                             for (int btnLn = 0; btnLn < 8; btnLn++)

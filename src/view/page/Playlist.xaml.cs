@@ -1342,7 +1342,7 @@ namespace DTDR_Next.view.page
                             continue;
                         }
                         //プリセットの場合、Resourcesから読み込む
-                        else if (s.Preset == 1)
+                        else if (s.Preset == (int)PresetType.PRESET)
                         {
                             // Preset files are looked up in the embedded resources by the play
                             // name without its extension. A missing resource ends the whole

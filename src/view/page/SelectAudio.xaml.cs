@@ -654,8 +654,8 @@ namespace DTDR_Next.view.page
                     this.SelectName = "";
                     this.SelectCh = "";
                     this.SelectTime = "";
-                    this.Preset = 0;
-                    this.FileFolder = 0;
+                    this.Preset = (int)PresetType.USER;
+                    this.FileFolder = (int)FileFolderType.INTERNAL;
                     this.OkButton.IsEnabled = false;
                 }
             }

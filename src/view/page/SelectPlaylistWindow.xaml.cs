@@ -573,7 +573,7 @@ namespace DTDR_Next.view.page
                     String? workPath = "";
 
                     //// プリセット音源の時
-                    if (item.Preset == 1)
+                    if (item.Preset == (int)PresetType.PRESET)
                     {
                         workPath = item.TmpPlayName;
                         workPath = Path.GetFileNameWithoutExtension(workPath);
