@@ -351,7 +351,7 @@ namespace DTDR_Next.view.page
                         combobox_4.DisplayMemberPath = "Type";
                         combobox_4.SelectedValuePath = "Code";
                         //パルスの場合
-                        if (InputSignal == 0)
+                        if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                         {
                             if (item.PlayTime == 0)
                             {
@@ -379,7 +379,7 @@ namespace DTDR_Next.view.page
                             case 0:
                                 // Pulse triggers get the repeat list and level triggers get the
                                 // endless list. The same rule applies in every case below.
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl1") as IList;
                                 }
@@ -389,7 +389,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 1:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl2") as IList;
                                 }
@@ -399,7 +399,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 2:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl3") as IList;
                                 }
@@ -409,7 +409,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 3:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl4") as IList;
                                 }
@@ -419,7 +419,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 4:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl5") as IList;
                                 }
@@ -429,7 +429,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 5:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl6") as IList;
                                 }
@@ -439,7 +439,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 6:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl7") as IList;
                                 }
@@ -449,7 +449,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 7:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl8") as IList;
                                 }
@@ -459,7 +459,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 8:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl9") as IList;
                                 }
@@ -469,7 +469,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 9:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl10") as IList;
                                 }
@@ -479,7 +479,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 10:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl11") as IList;
                                 }
@@ -489,7 +489,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 11:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl12") as IList;
                                 }
@@ -499,7 +499,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 12:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl13") as IList;
                                 }
@@ -509,7 +509,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 13:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl14") as IList;
                                 }
@@ -519,7 +519,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 14:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl15") as IList;
                                 }
@@ -529,7 +529,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 15:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl16") as IList;
                                 }
@@ -539,7 +539,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 16:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl17") as IList;
                                 }
@@ -549,7 +549,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 17:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl18") as IList;
                                 }
@@ -559,7 +559,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 18:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl19") as IList;
                                 }
@@ -569,7 +569,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 19:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl20") as IList;
                                 }
@@ -579,7 +579,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 20:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl21") as IList;
                                 }
@@ -589,7 +589,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 21:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl22") as IList;
                                 }
@@ -599,7 +599,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 22:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl23") as IList;
                                 }
@@ -609,7 +609,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 23:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl24") as IList;
                                 }
@@ -619,7 +619,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 24:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl25") as IList;
                                 }
@@ -629,7 +629,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 25:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl26") as IList;
                                 }
@@ -639,7 +639,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 26:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl27") as IList;
                                 }
@@ -649,7 +649,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 27:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl28") as IList;
                                 }
@@ -659,7 +659,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 28:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl29") as IList;
                                 }
@@ -669,7 +669,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 29:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl30") as IList;
                                 }
@@ -679,7 +679,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 30:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl31") as IList;
                                 }
@@ -689,7 +689,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 31:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl32") as IList;
                                 }
@@ -699,7 +699,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 32:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl33") as IList;
                                 }
@@ -709,7 +709,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 33:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl34") as IList;
                                 }
@@ -719,7 +719,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 34:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl35") as IList;
                                 }
@@ -729,7 +729,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 35:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl36") as IList;
                                 }
@@ -739,7 +739,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 36:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl37") as IList;
                                 }
@@ -749,7 +749,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 37:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl38") as IList;
                                 }
@@ -759,7 +759,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 38:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl39") as IList;
                                 }
@@ -769,7 +769,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 39:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl40") as IList;
                                 }
@@ -779,7 +779,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 40:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl41") as IList;
                                 }
@@ -789,7 +789,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 41:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl42") as IList;
                                 }
@@ -799,7 +799,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 42:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl43") as IList;
                                 }
@@ -809,7 +809,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 43:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl44") as IList;
                                 }
@@ -819,7 +819,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 44:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl45") as IList;
                                 }
@@ -829,7 +829,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 45:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl46") as IList;
                                 }
@@ -839,7 +839,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 46:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl47") as IList;
                                 }
@@ -849,7 +849,7 @@ namespace DTDR_Next.view.page
                                 }
                                 break;
                             case 47:
-                                if (InputSignal == 0)
+                                if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                                 {
                                     ptrn = this.FindResource("PlayRepeatCtrl48") as IList;
                                 }
@@ -880,7 +880,7 @@ namespace DTDR_Next.view.page
                 // level, and a volume of 8.
                 if (item.InputType == (int)INPUT_SELECT.INPUT_CHIME || item.InputType == (int)INPUT_SELECT.INPUT_ANNOUNCE || item.InputType == (int)INPUT_SELECT.INPUT_BGM || item.InputType == (int)INPUT_SELECT.INPUT_PATTERN)
                 {
-                    if (InputSignal == 0)
+                    if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
                     {
                         item.PlayTime = 1;
                     }
@@ -1276,7 +1276,7 @@ namespace DTDR_Next.view.page
             MainRadioBtn.IsChecked = true;
             OutputMain1.IsChecked = true;
             //信号有無判定
-            if (InputSignal == 0)
+            if (InputSignal == (int)SystemData.TRIGGER_TYPE.PULSE)
             {
                 InputSignalTextBlock.Text = "パルス";
                 // A pulse trigger enables the pulse options. A level trigger disables them.
@@ -1290,12 +1290,12 @@ namespace DTDR_Next.view.page
                 InputPulse = false;
             }
             //優先判定
-            if (InputOrder == 0) 
+            if (InputOrder == (int)SystemData.PRIO_TYPE.FIRST) 
             {
                 InputOrderTextBlock.Text = "先優先";
                 InputMemory = false;
             }
-            else if (InputOrder == 1)
+            else if (InputOrder == (int)SystemData.PRIO_TYPE.LAST)
             {
                 InputOrderTextBlock.Text = "後優先";
                 InputMemory = false;
