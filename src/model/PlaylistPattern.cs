@@ -230,7 +230,7 @@ namespace DTDR_Next.model
                     // SrcFolder 0 reads the Mem or Preset lists and any other value the Sd lists.
                     // Preset 1 is checked only here and selects the preset list whatever
                     // internallist is.
-                    if (step.SrcFolder == 0)
+                    if (step.SrcFolder == (int)FileFolderType.INTERNAL)
                     {
                         if (step.Preset == (int)PresetType.PRESET)
                         {
@@ -259,7 +259,7 @@ namespace DTDR_Next.model
                 }
                 else if (step.Type == 2)
                 {
-                    if (step.SrcFolder == 0)
+                    if (step.SrcFolder == (int)FileFolderType.INTERNAL)
                     {
                         if (step.Preset == (int)PresetType.PRESET)
                         {
@@ -288,7 +288,7 @@ namespace DTDR_Next.model
                 }
                 else
                 {
-                    if (step.SrcFolder == 0)
+                    if (step.SrcFolder == (int)FileFolderType.INTERNAL)
                     {
                         if (step.Preset == (int)PresetType.PRESET)
                         {

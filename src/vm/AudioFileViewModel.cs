@@ -115,7 +115,7 @@ namespace DTDR_Next.vm
 
         private ObservableCollection<AudioFileList>[] ExternalLists(int folder)
         {
-            if (folder == 0)
+            if (folder == (int)FileFolderType.INTERNAL)
             {
                 return new[] { ExternalMemChimeList, ExternalMemAnnounceList, ExternalMemBgmList };
             }
@@ -175,7 +175,7 @@ namespace DTDR_Next.vm
         {
             int kind = (type == 0 || type == 1) ? type : 2;
             ObservableCollection<AudioFileList> list;
-            if (folder == 0 && preset == 1)
+            if (folder == (int)FileFolderType.INTERNAL && preset == (int)PresetType.PRESET)
             {
                 list = GetList(1 + kind);
             }

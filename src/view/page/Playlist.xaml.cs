@@ -1390,7 +1390,7 @@ namespace DTDR_Next.view.page
                                 // SrcFolder 0 reads from the internal folder and any other value
                                 // from the sd folder. The same rule holds below for announce (Type
                                 // 2) and BGM (any other Type).
-                                if (s.SrcFolder == 0)
+                                if (s.SrcFolder == (int)FileFolderType.INTERNAL)
                                 {
                                     path = _MainVM.prjPath + "\\audio\\user\\internal\\chime\\" + s.TmpPlayName;
                                 }
@@ -1401,7 +1401,7 @@ namespace DTDR_Next.view.page
                             }
                             else if (s.Type == 2)
                             {
-                                if (s.SrcFolder == 0)
+                                if (s.SrcFolder == (int)FileFolderType.INTERNAL)
                                 {
                                     path = _MainVM.prjPath + "\\audio\\user\\internal\\announce\\" + s.TmpPlayName;
                                 }
@@ -1412,7 +1412,7 @@ namespace DTDR_Next.view.page
                             }
                             else
                             {
-                                if (s.SrcFolder == 0)
+                                if (s.SrcFolder == (int)FileFolderType.INTERNAL)
                                 {
                                     path = _MainVM.prjPath + "\\audio\\user\\internal\\bgm\\" + s.TmpPlayName;
                                 }

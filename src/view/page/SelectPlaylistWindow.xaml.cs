@@ -632,7 +632,7 @@ namespace DTDR_Next.view.page
                         if (item.Type == 1)
                         {
                             // 内部ストレージの時
-                            if (item.SrcFolder == 0)
+                            if (item.SrcFolder == (int)FileFolderType.INTERNAL)
                             {
                                 workPath = _MainVM.prjPath + "\\audio\\user\\internal\\chime\\" + item.TmpPlayName;
                             }
@@ -646,7 +646,7 @@ namespace DTDR_Next.view.page
                         else if (item.Type == 2)
                         {
                             // 内部ストレージの時
-                            if (item.SrcFolder == 0)
+                            if (item.SrcFolder == (int)FileFolderType.INTERNAL)
                             {
                                 workPath = _MainVM.prjPath + "\\audio\\user\\internal\\announce\\" + item.TmpPlayName;
                             }
@@ -660,7 +660,7 @@ namespace DTDR_Next.view.page
                         else
                         {
                             // 内部ストレージの時
-                            if (item.SrcFolder == 0)
+                            if (item.SrcFolder == (int)FileFolderType.INTERNAL)
                             {
                                 workPath = _MainVM.prjPath + "\\audio\\user\\internal\\bgm\\" + item.TmpPlayName;
                             }
@@ -744,7 +744,7 @@ namespace DTDR_Next.view.page
                         // StorageType
                         string? media;
                         // SrcFolder 0 means internal storage; any other value means the SD folder.
-                        if (item.SrcFolder == 0) { media = "internal"; }
+                        if (item.SrcFolder == (int)FileFolderType.INTERNAL) { media = "internal"; }
                         else { media = "sd"; }
 
                         // AudioType

@@ -66,16 +66,16 @@ namespace DTDR_Next.view.page
             {
                 default:
                 case 0:// 音声リストタブ
-                    preset = 1;
-                    internalsd = 0;
+                    preset = (int)PresetType.PRESET;
+                    internalsd = (int)FileFolderType.INTERNAL;
                     break;
                 case 1:// チャイムリストタブ
-                    preset = 0;
-                    internalsd = 0;
+                    preset = (int)PresetType.USER;
+                    internalsd = (int)FileFolderType.INTERNAL;
                     break;
                 case 2:// BGMリストタブ
-                    preset = 0;
-                    internalsd = 1;
+                    preset = (int)PresetType.USER;
+                    internalsd = (int)FileFolderType.SD;
                     break;
             }
         }
@@ -85,16 +85,16 @@ namespace DTDR_Next.view.page
             {
                 default:
                 case 0:// 音声リストタブ
-                    preset = 1;
-                    internalsd = 0;
+                    preset = (int)PresetType.PRESET;
+                    internalsd = (int)FileFolderType.INTERNAL;
                     break;
                 case 1:// チャイムリストタブ
-                    preset = 0;
-                    internalsd = 0;
+                    preset = (int)PresetType.USER;
+                    internalsd = (int)FileFolderType.INTERNAL;
                     break;
                 case 2:// BGMリストタブ
-                    preset = 0;
-                    internalsd = 1;
+                    preset = (int)PresetType.USER;
+                    internalsd = (int)FileFolderType.SD;
                     break;
             }
         }
@@ -219,17 +219,17 @@ namespace DTDR_Next.view.page
             {
                 default:
                 case 0:// 音声リストタブ
-                    media = 0;
-                    preset = 1;
+                    media = (int)FileFolderType.INTERNAL;
+                    preset = (int)PresetType.PRESET;
                     break;
                 case 1:// チャイムリストタブ
-                    media = 0;
-                    preset = 0;
+                    media = (int)FileFolderType.INTERNAL;
+                    preset = (int)PresetType.USER;
                     break;
                 case 2:// BGMリストタブ
-                    media = 1;
+                    media = (int)FileFolderType.SD;
 
-                    preset = 0;
+                    preset = (int)PresetType.USER;
                     break;
             }
         }
@@ -268,16 +268,16 @@ namespace DTDR_Next.view.page
             {
                 default:
                 case 0:// 音声リストタブ
-                    media = 0;
-                    preset = 1;
+                    media = (int)FileFolderType.INTERNAL;
+                    preset = (int)PresetType.PRESET;
                     break;
                 case 1:// チャイムリストタブ
-                    media = 0;
-                    preset = 0;
+                    media = (int)FileFolderType.INTERNAL;
+                    preset = (int)PresetType.USER;
                     break;
                 case 2:// BGMリストタブ
-                    media = 1;
-                    preset = 0;
+                    media = (int)FileFolderType.SD;
+                    preset = (int)PresetType.USER;
                     break;
             }
         }
