@@ -13,7 +13,15 @@ namespace DTDR_Next.model
         public string Year { get; }
 
         /// <summary>
-        /// コンボボックスは項目をこの文字列で表示する。
+        /// コンボボックスの表示(DisplayMemberPath)。例: 2026年
+        /// </summary>
+        public string YearJp
+        {
+            get { return Year + "年"; }
+        }
+
+        /// <summary>
+        /// 年の文字列。例: 2026
         /// </summary>
         public override string ToString()
         {
