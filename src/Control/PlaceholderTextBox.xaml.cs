@@ -91,8 +91,6 @@ namespace DTDR_Next.Control
             // brush.
             if (string.IsNullOrEmpty(newPlaceHolder))
             {
-                textbox.TextChanged -= eventHandler;
-                textbox.LostFocus -= lostFocusHandler;
                 textbox.GotFocus -= TextBox_GotFocus;
 
                 textbox.Background = GetBackgroundColorBrush(textbox);
