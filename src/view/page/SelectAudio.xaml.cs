@@ -838,15 +838,16 @@ namespace DTDR_Next.view.page
         private void Window_Closed(object sender, EventArgs e)
         {
             // Closed also fires for the title-bar close button, so playback is stopped here as
-            // well.
+            // well. The remote preview is stopped even when wout is null, as it is after a local
+            // preview has ended.
             if (this.wout != null)
             {
                 if (this.wout.PlaybackState == PlaybackState.Playing)
                 {
                     this.wout.Stop();
                 }
-                UnitContViewModel.Instance.StopRemotePlay();
             }
+            UnitContViewModel.Instance.StopRemotePlay();
         }
     }
 }
