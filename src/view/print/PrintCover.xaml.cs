@@ -21,16 +21,16 @@ namespace DTDR_Next.view.print
         {
             InitializeComponent();
 
-            // The labels bind to these properties, which raise no change notification, so both
-            // must be assigned in this constructor before the bindings first read them.
-            ProjectLabel.DataContext = this;
-            DateLabel.DataContext = this;
-
             ProjName = vm.MainViewModel.Instance.Title;
             DateTime dt = DateTime.Now;
             // Parts are not zero-padded, so month 3, day 5 prints as year/3/5 rather than
             // year/03/05.
             PrintDate = dt.Year.ToString()+"/"+dt.Month.ToString()+"/"+dt.Day.ToString();
+
+            // The labels bind to these properties, which raise no change notification, so both
+            // are assigned above, before setting the context makes the bindings read them.
+            ProjectLabel.DataContext = this;
+            DateLabel.DataContext = this;
 
         }
     }
