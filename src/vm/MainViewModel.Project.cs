@@ -118,6 +118,7 @@ namespace DTDR_Next.vm
         }
         public async Task<int> SaveAsProjectSub(string path)
         {
+            int result = 0;
             try
             {
                 // Returns -2 for an empty name and -1 when a project file or folder of that name
@@ -170,10 +171,11 @@ namespace DTDR_Next.vm
             {
                 JkpiLog.OutputLog(LogLevel.ERROR, ex.Message);
                 JkpiLog.OutputLog(LogLevel.TRACE, ex.StackTrace);
+                result = -3;
             }
-            // The cursor is reset after the catch, and 0 is returned even when a step above threw.
+            // The cursor is reset after the catch; -3 is returned when a step above threw.
             Mouse.OverrideCursor = null;
-            return 0;
+            return result;
         }
         /// <summary>
         /// The internal and sd trees are checked separately, so a missing half is rebuilt. Creating

@@ -17,8 +17,8 @@ namespace DTDR_Next.view.page
         }
 
         /// <summary>
-        /// SaveAsProjectSub returns 0 on success and -1 when the name already exists; any other
-        /// non-zero result is reported as a missing name.
+        /// SaveAsProjectSub returns 0 on success, -1 when the name already exists, -2 for a
+        /// missing name and -3 when the save failed.
         /// </summary>
         private async void OkBtn_Click(object sender, RoutedEventArgs e)
         {
@@ -47,6 +47,10 @@ namespace DTDR_Next.view.page
                 if(ret == -1)
                 {
                     mes = "既に同名プロジェクトが存在します。";
+                }
+                else if(ret == -3)
+                {
+                    mes = "保存に失敗しました。";
                 }
                 else
                 {
