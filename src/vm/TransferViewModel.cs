@@ -1105,6 +1105,7 @@ namespace DTDR_Next.vm
             {
                 _MainVM.JkpiLog.OutputLog(LogLevel.ERROR, ex.Message);
                 _MainVM.JkpiLog.OutputLog(LogLevel.DEBUG, ex.StackTrace);
+                totalResult = (int)SEND_RESULT.SEND_ERROR;
             }
             finally
             {
