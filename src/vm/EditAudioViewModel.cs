@@ -65,6 +65,7 @@ namespace DTDR_Next.vm
         private string jav2wavPath;
 
         private int editFlg;
+        private bool copyErrFlg;
         private int analyzeResult;
         private int editResult;
 
@@ -963,6 +964,7 @@ namespace DTDR_Next.vm
             {
                 _MainVM.JkpiLog.OutputLog(JKPILOG.LogLevel.FATAL, e.Message);
                 _MainVM.JkpiLog.OutputLog(JKPILOG.LogLevel.DEBUG, e.StackTrace);
+                copyErrFlg = true;
                 process.Dispatcher.Invoke((Action)(() => { process.Close(); }));
             }
         }
@@ -1013,6 +1015,7 @@ namespace DTDR_Next.vm
             wind.Owner = _MainVM.MainOwner;
 
             string createName = "";
+            copyErrFlg = false;
 
             if (!JavFileFlg && !IsConvToJav)
             {
@@ -1047,6 +1050,7 @@ namespace DTDR_Next.vm
                     task1.Start();
 
                     wind.ShowDialog();
+                    if (copyErrFlg) { return null; }
 
                     // The header is overwritten only after ShowDialog returns, that is after the
                     // worker has finished copying. Writing earlier could race with File.Copy.
@@ -1071,7 +1075,8 @@ namespace DTDR_Next.vm
                 }
 
             }
-            return createName;
+            // A failed copy gives null, so the caller registers nothing.
+            return copyErrFlg ? null : createName;
         }
 
         //--------------------------------------
